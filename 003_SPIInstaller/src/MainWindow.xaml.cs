@@ -340,6 +340,7 @@ namespace SPI_Installer
                 {
                     FileName  = path,
                     Arguments = "",
+                    UseShellExecute = true,
                 },
             };
             msi.Start();
