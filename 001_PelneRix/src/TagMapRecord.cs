@@ -119,7 +119,7 @@ namespace PelneRix
                 m_NumDecimals = null;
                 if (pieces.Length >= 8)
                 {
-                    m_NumDecimals = mg.IntTryParse(pieces[ptr++]);
+                    m_NumDecimalsStr = pieces[ptr++];
                 }
 
                 m_MapToStringList = new List<string>();
@@ -335,7 +335,7 @@ namespace PelneRix
                 defaultName = Description.Replace(" ", "");
             }
             this.m_DefaultName = defaultName;
-            if (Description == "") Description = defaultName;
+            if (Description == "") m_Description = defaultName;
         }
 
         public void Set(string Description, string Default, string Alternate)
