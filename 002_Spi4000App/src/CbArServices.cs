@@ -256,7 +256,7 @@ namespace Spi4000App
 
         public PelneRix.PFE GetPfe(string str)
         {
-            PelneRix.PFE res = PelneRix.PFE.NO_VALUE;
+            PelneRix.PFE res = PelneRix.PFE.Blank;
 
             if (!PelneRix.mg.IsNullOrWhiteSpace(str))
             {
@@ -264,7 +264,7 @@ namespace Spi4000App
                 {
                     // Enum.Parse is case-sensitive and also accepts numeric strings, which map to
                     // that integer even without a matching PFE member. Any other unparsable text
-                    // falls back to NO_VALUE through the empty catch.
+                    // falls back to Blank through the empty catch.
                     res = (PelneRix.PFE)Enum.Parse(typeof(PelneRix.PFE), str);
                 }
                 catch
@@ -299,7 +299,7 @@ namespace Spi4000App
         public PelneRix.TagMapRecord m_CommentsTag = new PelneRix.TagMapRecord("Isulation Resistance Comments", "IrUnit", "", g.m_TagMap);
 
         public InsulationResistanceRecord[] m_Record = new InsulationResistanceRecord[3];
-        public PelneRix.PFE _Pfe = PelneRix.PFE.FAIL;
+        public PelneRix.PFE _Pfe = PelneRix.PFE.Fail;
 
         public InsulationResistanceData()
         {
@@ -375,9 +375,9 @@ namespace Spi4000App
 
         public PelneRix.PFE GetPfe(string str)
         {
-            // Null, empty or whitespace text yields NO_VALUE without parsing. Otherwise the rules
+            // Null, empty or whitespace text yields Blank without parsing. Otherwise the rules
             // match ContactResistanceData.GetPfe.
-            PelneRix.PFE res = PelneRix.PFE.NO_VALUE;
+            PelneRix.PFE res = PelneRix.PFE.Blank;
 
             if (!PelneRix.mg.IsNullOrWhiteSpace(str))
             {

@@ -136,7 +136,7 @@ namespace Spi4000App
         }
 
         /// <summary>
-        /// Recomputed on every read: Unknown when both limits are 0, otherwise Pass when the timing
+        /// Recomputed on every read: Blank when both limits are 0, otherwise Pass when the timing
         /// test's time or the pickup test's current lies inside the inclusive range [m_Min, m_Max].
         /// For example, Min 0.05, Max 0.1 and Time 0.08 give Pass. The result overwrites _PfeEnum,
         /// so a value given to the setter lasts only until the next read.
@@ -145,7 +145,7 @@ namespace Spi4000App
         {
             get
             {
-                PFE pfe = PFE.Unknown;
+                PFE pfe = PFE.Blank;
                 double testVal = m_IsTiming ? m_Time : m_Current;
 
                 if (m_Min != 0 || m_Max != 0)

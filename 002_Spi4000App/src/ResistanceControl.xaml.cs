@@ -136,7 +136,7 @@ namespace Spi4000App
             // Choosing Empty leaves the stored result unchanged. Other results are stored as the
             // enum name.
             PFE result = PassFailEmpty.Select();
-            if (result != PFE.ePfeEmpty)
+            if (result != PFE.Empty)
             {
                 g.Data.m_InsulationResistanceData.m_PhPhPfeTag.m_sValue = result.ToString();
                 Refresh();
@@ -146,7 +146,7 @@ namespace Spi4000App
         private void OnPhaseFramePassFail(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             PFE result = PassFailEmpty.Select();
-            if (result != PFE.ePfeEmpty)
+            if (result != PFE.Empty)
             {
                 g.Data.m_InsulationResistanceData.m_PhFramePfeTag.m_sValue = result.ToString();
                 Refresh();
@@ -156,7 +156,7 @@ namespace Spi4000App
         private void OnLineLoadPassFail(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             PFE result = PassFailEmpty.Select();
-            if (result != PFE.ePfeEmpty)
+            if (result != PFE.Empty)
             {
                 g.Data.m_InsulationResistanceData.m_LineLoadPfeTag.m_sValue = result.ToString();
                 Refresh();

@@ -190,7 +190,7 @@ namespace Spi4000App
         public int Ndx;
         public string _pfs = "";
         protected string _s = "";
-        protected PFE _PfeEnum = PFE.FAIL;
+        protected PFE _PfeEnum = PFE.Fail;
 
         public TestRecord(bool isTiming, int ndx, TestElement parent)
         {
@@ -432,18 +432,18 @@ namespace Spi4000App
         {
             get
             {
-                PFE pfe = PFE.UNTESTED;
+                PFE pfe = PFE.Blank;
                 double dCurrent = (this.m_Parent.IsManual()) ? ManualCurrent : Current;
                 double dVal = (IsTiming) ? Time : dCurrent;
 
-                // When both limits are 0 the result stays UNTESTED. Manual records judge
+                // When both limits are 0 the result stays Blank. Manual records judge
                 // ManualCurrent instead of the derived current.
                 if (Min != 0.0 || Max != 0.0)
                 {
                     if (dVal >= Min && dVal <= Max)
-                        pfe = PFE.PASS;
+                        pfe = PFE.Pass;
                     else
-                        pfe = PFE.FAIL;
+                        pfe = PFE.Fail;
                 }
                 _PfeEnum = pfe;
                 return _PfeEnum;
