@@ -27,7 +27,7 @@ namespace PelneRix.ManagerOfUSB
         /// <summary>
         /// The root of the first removable drive that is ready, or null.
         /// </summary>
-        public static string FindThumbDrive()
+        internal static string FindThumbDrive()
         {
             try
             {
