@@ -548,7 +548,7 @@ namespace Spi4000App
             get { return "0"; }
             set
             {
-                if (value == "1321 ")
+                if (value.Trim() == "1321")
                 {
                     g.OnHardwareTesting();
                 }

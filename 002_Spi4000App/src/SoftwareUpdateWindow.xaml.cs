@@ -180,7 +180,8 @@ namespace Spi4000App
 					StartInfo = 
 					{
 						FileName = ProposedFile.FullName,
-						Arguments = argStr
+						Arguments = argStr,
+						UseShellExecute = true
 					}
 				}.Start();
 			}
