@@ -88,6 +88,32 @@ namespace Spi4000App.FirmwareUpdating
                             if (forceUpdateIfDifferent)
                             {
 
+                               AskAndUpdate(message, firmwareMessage, softWareMessage, meggerDeviceInfo);
+
+                            }
+                        }
+                    }
+
+                }
+                else
+                {
+                    Logger.Log("LDR File " + ProposedFile?.Name + " is missing or an issue");
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.Log("Issue getting Firmware files and Comparing versions to instrument.", ex);
+
+            }
+
+            return new Tuple<bool, string>(CurrentlyRunning, message);
+
+        }
+        /// <summary>
+        /// Kept apart from IsFirmwareTheSame so that the compare runs without loading WPF.
+        /// </summary>
+        private void AskAndUpdate(string message, string firmwareMessage, string softWareMessage, PelneRix.MeggerDeviceInfo meggerDeviceInfo)
+        {
                                // Dispatcher.Invoke runs the dialog on the UI thread and blocks
                                // this caller until the chosen follow-up finishes.
                                Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(
@@ -119,25 +145,6 @@ namespace Spi4000App.FirmwareUpdating
                                             Application.Current.Shutdown();
                                         }
                                 }));
-
-                            }
-                        }
-                    }
-
-                }
-                else
-                {
-                    Logger.Log("LDR File " + ProposedFile?.Name + " is missing or an issue");
-                }
-            }
-            catch (Exception ex)
-            {
-                Logger.Log("Issue getting Firmware files and Comparing versions to instrument.", ex);
-
-            }
-
-            return new Tuple<bool, string>(CurrentlyRunning, message);
-
         }
         public void UpdateSPI(PelneRix.MeggerDeviceInfo meggerDeviceInfo)
         {
@@ -256,7 +263,7 @@ namespace Spi4000App.FirmwareUpdating
           
         /// <summary>
         /// The socket close runs on a pool thread and is not awaited before the updating window
-        /// opens.
+        /// opens; it is awaited before the socket is opened again.
         /// </summary>
         private void UpdateUnit(PelneRix.MeggerDeviceInfo meggerDeviceInfo)
         {
@@ -269,6 +276,11 @@ namespace Spi4000App.FirmwareUpdating
 
                 PelneRix.MsFirmwareUpdating.FirmwareUpdatingWindow FUW = new PelneRix.MsFirmwareUpdating.FirmwareUpdatingWindow(ProposedFile.FullName, meggerDeviceInfo, g.DeviceFilterList, App.ThisIsMeggerHardware);
                 FUW.ShowDialog();
+                // The unit restarts with the new firmware; the caller goes on talking to it, so a
+                // new socket is opened and the new version read.
+                t.Wait();
+                g.spiInterface.Open();
+                g.spiInterface.QueryConfig();
             }
         }
         
