@@ -274,7 +274,7 @@ namespace Spi4000App.FirmwareUpdating
                 }));
 
 
-                PelneRix.MsFirmwareUpdating.FirmwareUpdatingWindow FUW = new PelneRix.MsFirmwareUpdating.FirmwareUpdatingWindow(ProposedFile.FullName, meggerDeviceInfo, g.DeviceFilterList, App.ThisIsMeggerHardware);
+                PelneRix.MsFirmwareUpdating.FirmwareUpdatingWindow FUW = new PelneRix.MsFirmwareUpdating.FirmwareUpdatingWindow(ProposedFile.FullName, meggerDeviceInfo, g.DeviceFilterList, App.ThisIsDallenoHardware);
                 FUW.ShowDialog();
                 // The unit restarts with the new firmware; the caller goes on talking to it, so a
                 // new socket is opened and the new version read.
