@@ -44,8 +44,8 @@ namespace PelneRix
         }
 
         /// <summary>
-        /// Opens the keyboard on the box's text and writes the result back, keeping any binding on
-        /// Text. Returns false when cancelled.
+        /// Opens the keyboard on the box's text and writes the result back, committing a two-way
+        /// binding on Text at once. Returns false when cancelled.
         /// </summary>
         internal static bool Edit(TextBox box)
         {
@@ -53,7 +53,7 @@ namespace PelneRix
             kb.ShowDialog();
             if (kb.ResultValue == null)
                 return false;
-            box.SetCurrentValue(TextBox.TextProperty, kb.ResultValue);
+            box.Text = kb.ResultValue;
             box.GetBindingExpression(TextBox.TextProperty)?.UpdateSource();
             return true;
         }

@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
+using System.Windows.Threading;
 using System.Xml.Schema;
 
 
@@ -91,8 +92,14 @@ namespace PelneRix
                 m_SearchText = SearchBox.Text + str;
                 SearchBox.Text = m_SearchText;
                 e.Handled = true;
+                UpdateSearchResults();
             }
-            UpdateSearchResults();
+            else
+            {
+                // Keys the box applies itself (Back, Delete, digits) change its text only after
+                // this handler, so the list is filtered once they have.
+                Dispatcher.BeginInvoke(new Action(UpdateSearchResults), DispatcherPriority.Background);
+            }
         }
 
         /// <summary>
@@ -142,6 +149,7 @@ namespace PelneRix
         private void ClearSearch_Click(object sender, RoutedEventArgs e)
         {
             m_SearchText = "";
+            SearchBox.Text = m_SearchText;
             m_DisplayRecords = m_Records;
             Refresh();
         }
