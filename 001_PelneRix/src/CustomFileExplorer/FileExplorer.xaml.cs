@@ -261,10 +261,11 @@ namespace PelneRix.CustomFileExplorer
                         {
                             grid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(26, GridUnitType.Pixel) });
                             string[] strings = data[i].Split(localTextFile.SepIs);
-                            for (int j = 0; j < strings.Length; j++)
+                            // Every column gets a label, empty or not, so later pages can fill
+                            // cells that are empty on this one.
+                            for (int j = 0; j < Math.Max(strings.Length, grid.ColumnDefinitions.Count); j++)
                             {
-                                string item = strings[j];
-                                if (!string.IsNullOrEmpty(item))
+                                string item = j < strings.Length ? strings[j] : "";
                                 {
                                     // The name records the cell's column and its row within the
                                     // page (not within the file), so the paging branch can later
@@ -963,7 +964,7 @@ namespace PelneRix.CustomFileExplorer
                     try
                     {
                         string newFile = entryBox.TheTextBoxResult + LocalFile.Extension;
-                        string pathWithNewName = LocalFile.FullName.Replace(LocalFile.Name, newFile);
+                        string pathWithNewName = Path.Combine(LocalFile.DirectoryName, newFile);
                         LocalFile.MoveTo(pathWithNewName);
                         SetSourceOfList(CurrentTab);
                     }
