@@ -43,7 +43,7 @@ namespace PelneRix
             string sep = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
             foreach (string key in new string[] { "7", "8", "9", Properties.Resources.Back, "4", "5", "6", Properties.Resources.Clear, "1", "2", "3", "-", "0", sep })
             {
-                Button b = new Button() { Content = key, MinWidth = 80, Height = 60, Margin = new Thickness(3) };
+                Button b = new Button() { Content = key, MinWidth = 80, Height = 60, Margin = new Thickness(3), Focusable = false };
                 b.Click += Key_Click;
                 KeyGrid.Children.Add(b);
             }
@@ -65,12 +65,15 @@ namespace PelneRix
                 m_Units = unit == "" ? "" : " " + unit;
                 foreach (string u in m_TagOptions.Substring(c_UnitsOption.Length).Split('/'))
                 {
-                    Button b = new Button() { Content = u, MinWidth = 80, Height = 60, Margin = new Thickness(3) };
+                    Button b = new Button() { Content = u, MinWidth = 80, Height = 60, Margin = new Thickness(3), Focusable = false };
                     b.Click += Unit_Click;
                     UnitPanel.Children.Add(b);
                 }
                 MarkUnit();
             }
+            // Typing on a keyboard replaces the value too.
+            Display.Focus();
+            Display.SelectAll();
         }
 
         private void MarkUnit()
