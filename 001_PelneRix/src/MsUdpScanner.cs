@@ -72,11 +72,14 @@ namespace PelneRix
                     IPEndPoint from = null;
                     string answer = Encoding.ASCII.GetString(m_Udp.Receive(ref from)).Trim().TrimEnd(';');
                     MeggerDeviceInfo device = MeggerDeviceInfo.Parse(answer, from.Address);
-                    if (device != null &&
+                    // An answer that comes before anyone listens is not marked seen, so the next
+                    // probe's answer reaches the listener.
+                    Action<MeggerDeviceInfo> deviceDetected = DeviceDetected;
+                    if (device != null && deviceDetected != null &&
                         (m_DeviceFilterList == null || m_DeviceFilterList.Count == 0 || m_DeviceFilterList.Contains(device.DeviceType)) &&
                         m_Seen.Add(from.Address + "," + answer))
                     {
-                        DeviceDetected?.Invoke(device);
+                        deviceDetected(device);
                     }
                 }
                 catch (SocketException)
