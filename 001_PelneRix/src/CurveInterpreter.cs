@@ -121,7 +121,7 @@ namespace PelneRix
 
         private static CurvePoint NewPoint(object x, object y)
         {
-            return new CurvePoint { x = Convert.ToDouble(x, CultureInfo.InvariantCulture), y = Convert.ToDouble(y, CultureInfo.InvariantCulture) };
+            return new CurvePoint(Convert.ToDouble(x, CultureInfo.InvariantCulture), Convert.ToDouble(y, CultureInfo.InvariantCulture));
         }
     }
 
