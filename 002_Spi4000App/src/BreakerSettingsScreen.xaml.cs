@@ -364,15 +364,17 @@ namespace Spi4000App
             breakerGraph.model.IsTraceSelectionVisible = false;
             breakerGraph.model.IsPlotGround = IsPlotGround;
             breakerGraph.model.Refresh();
-            // RefLine is set only while the phase plot is in current, and the choice is by
-            // IsPlotGround. Otherwise the model keeps whatever RefLine it already had.
-            if (g.Data.BreakerInfo.IsPlotCurrent)
+            // The reference traces are in amps, so they are shown only while the plot shown,
+            // phase or ground, is in current.
+            if (IsPlotGround ? g.Data.BreakerInfo.IsGroundPlotCurrent : g.Data.BreakerInfo.IsPlotCurrent)
             {
                 if (IsPlotGround)
                     breakerGraph.model.RefLine = g.EasyTccGround;
                 else
                     breakerGraph.model.RefLine = g.EasyTccPhase;
             }
+            else
+                breakerGraph.model.RefLine = new List<CurvePoint>();
 
             // A null property name tells WPF that every property changed. This pushes the
             // BreakerInfo values out while the element DataContexts are still null.
@@ -658,9 +660,9 @@ namespace Spi4000App
 
                 if (Item.IsLongTime() == false)
                 {
-                    // Only elements other than long time are offered the Off choice. Long time
-                    // never gets it here.
-                    if ((Item.m_PickupFactorList.Count == 0) || ((Item.m_PickupFactorList.Count > 0) && (Item.m_PickupFactorList[0] != g.OffStr)))
+                    // Only elements other than long time are offered the Off choice, once. Long
+                    // time never gets it here.
+                    if (!Item.m_PickupFactorList.Contains(g.OffStr))
                         Item.m_PickupFactorList.Add(g.OffStr);
                 }
 

@@ -8,6 +8,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows;
 using System.Xml;
+using G = Spi4000App.g;
 
 namespace Spi4000App
 {
@@ -88,8 +89,10 @@ namespace Spi4000App
                     }
                     PreviousX = p.X;
                 }
-                // PreviousX is not reset here and carries the last phase X into the ground split.
+                // The ground list starts its own split, so its first point is never compared
+                // with the last phase X.
                 HaveSeenTransition = false;
+                PreviousX = 0;
                 foreach (CurvePoint p in G.EasyTccGround)
                 {
                     if (p.X < PreviousX)
@@ -203,7 +206,7 @@ namespace Spi4000App
             Str = StripXmlTag(Str);
             // Leading characters are stripped before parsing.
             Str = G.StripUntilNonNum(Str);
-            double.TryParse(Str, out value);
+            double.TryParse(Str, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value);
             return value;
         }
         public static void PrepareCurve()
@@ -474,7 +477,6 @@ namespace Spi4000App
             G.Data.BreakerInfo.PlugRatingLbl = Resources.PlugRating;
             if (vbsParams.PlugRatingLabel != "")
             { G.Data.BreakerInfo.PlugRatingLbl = G.Translate(vbsParams.PlugRatingLabel); }
-            G.Data.BreakerInfo.SensorOrFrameLbl = Resources.FrameSize;
             if (vbsParams.FrameSizeLabel != "")
             { G.Data.BreakerInfo.SensorOrFrameLbl = G.Translate(vbsParams.FrameSizeLabel); }
             G.Data.BreakerInfo.TapOrPlugLbl = Resources.Tap;
@@ -665,7 +667,7 @@ namespace Spi4000App
                 {
                     string TrimmedName = StrVal[0].Trim();
                     double Val = 0;
-                    Double.TryParse(StrVal[1], out Val);
+                    Double.TryParse(StrVal[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out Val);
                     if (TrimmedName == "min")
                     {
                         MinValue = Val;

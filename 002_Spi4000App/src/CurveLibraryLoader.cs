@@ -875,7 +875,7 @@ namespace Spi4000App
                 LogLine line = new LogLine(dComputedExponent, Multiple, st.m_fTime);
 
                 double dYVal = line.FofX(Pickup);
-                ST.Add(new Point(Pickup * fTol, (dYVal * dTX)));
+                ST.Add(new Point(Pickup * fTol, (dYVal * g.ToK(dTX))));
                 ST.Add(new Point(st.m_fMultiple * fTol, st.m_fTime + dTY));
             } else {
                 ST.Add(new Point(Pickup * fTol, st.m_fTime + dTY));
