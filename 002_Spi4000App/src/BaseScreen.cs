@@ -4,7 +4,7 @@ using System.Windows.Controls;
 
 namespace Spi4000App
 {
-	public class BaseScreen : UserControl, System.ComponentModel.INotifyPropertyChanged
+	public partial class BaseScreen : UserControl, System.ComponentModel.INotifyPropertyChanged
     {
 		public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
 

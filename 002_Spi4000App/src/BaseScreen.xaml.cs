@@ -11,27 +11,18 @@ namespace Spi4000App
     {
         public string Version
         {
-            get { return App.VersionString; }
+            get { return g.Version; }
         }
 
         protected bool m_bHaveResults = false;
         protected bool m_bHaveTiming = false;
 
-        public BaseScreen()
+        /// <summary>
+        /// The TextBlock named textBlockInstructions in the screen's XAML, or null.
+        /// </summary>
+        public TextBlock textBlockInstructions
         {
-            InitializeComponent();
-            // Every screen forces touch mode on when it is constructed.
-            g.Settings.TouchMode = true;
-        }
-
-        public virtual void Refresh()
-        {
-        }
-        public virtual void TemperatureRefresh()
-        {
-        }
-        public virtual void OnHelp()
-        {
+            get { return FindName("textBlockInstructions") as TextBlock; }
         }
 
         protected void OnApply(object sender, RoutedEventArgs e)
@@ -43,7 +34,7 @@ namespace Spi4000App
                 DynamicXamlControl dynamicXamlControl = GetChildObjects<DynamicXamlControl>(this)[0] as DynamicXamlControl;
                 dynamicXamlControl.copyPropertiesFrom(dynamicXamlControl);
                 g.Data.m_CompanyInfo.Copy(g.CompanyInfoPending);
-                g.SetScreen(SCREENS.CUSTOMIZE_SETTINGS_SCREEN);
+                g.SetScreen(SCREENS.SETTINGS);
             }
         }
         protected void OnRestoreDefualts(object sender, RoutedEventArgs e)
@@ -157,7 +148,7 @@ namespace Spi4000App
         }
         public void OnCustomSettings(object sender, RoutedEventArgs e)
         {
-            g.SetScreen(SCREENS.CUSTOMIZE_SETTINGS_SCREEN);
+            g.SetScreen(SCREENS.SETTINGS);
         }
         public void OnCancelResults(object sender, RoutedEventArgs e)
         {

@@ -115,7 +115,7 @@ namespace Spi4000App
         }
 
         public static bool m_bDualSettings {
-            get { return g.Data.BreakerInfo.m_SettingMode != SettingModeEnum.None; }
+            get { return g.Data.BreakerInfo.m_SettingMode != SettingModeEnum.AS_TESTED; }
         }
         public String Settings1Str {
             // The resource text is expected to hold exactly one '-'. Settings1Str takes the part
@@ -352,7 +352,7 @@ namespace Spi4000App
         {
             // With no dual mode there is no alternate set, so the main settings are forced back
             // into view.
-            if (g.Data.BreakerInfo.m_SettingMode == SettingModeEnum.None)
+            if (g.Data.BreakerInfo.m_SettingMode == SettingModeEnum.AS_TESTED)
                 m_bSetting2Active = false; 
             // to prevent bindings from using old data
             LongTime.DataContext = null;
@@ -718,11 +718,11 @@ namespace Spi4000App
                 // RetVal is cast straight to SettingModeEnum, so the four picker entries must stay
                 // in the enum's order, with the normal entry mapping to None.
                 g.Data.BreakerInfo.m_SettingMode = (SettingModeEnum)P.RetVal ; 
-                if (g.Data.BreakerInfo.m_SettingMode == SettingModeEnum.None)
+                if (g.Data.BreakerInfo.m_SettingMode == SettingModeEnum.AS_TESTED)
                     m_bSetting2Active = false;
                 // Cloning happens only when moving from None into a dual mode. Switching between
                 // two dual modes keeps the alternate values already entered.
-                if (PrevMode == SettingModeEnum.None && g.Data.BreakerInfo.m_SettingMode != SettingModeEnum.None)
+                if (PrevMode == SettingModeEnum.AS_TESTED && g.Data.BreakerInfo.m_SettingMode != SettingModeEnum.AS_TESTED)
                     CloneMainSettings();
                 Refresh();
             }

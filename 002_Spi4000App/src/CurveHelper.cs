@@ -531,7 +531,7 @@ namespace Spi4000App
             }
             G.Data.BreakerInfo.TripUnit = vbsParams.TripUnit;
             G.Data.BreakerInfo.CurveName = vbsParams.CurveName;
-            G.Data.BreakerInfo.BreakerType = vbsParams.IsAirFrame ? BreakerInfoClass.TypeEnum.AIR : BreakerInfoClass.TypeEnum.MCCB;
+            G.Data.BreakerInfo.BreakerType = vbsParams.IsAirFrame ? BreakerInfoClass.TypeEnum.AIR_FRAME : BreakerInfoClass.TypeEnum.MOLDED_CASE;
         }
 
         /// <summary>

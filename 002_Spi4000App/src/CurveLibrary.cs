@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using GlobalVarsAccessor = Spi4000App.g;
 
 namespace Spi4000App
 {

@@ -63,7 +63,7 @@ namespace Spi4000App
             {
                 case LSIG_Enum.LONG_TIME:
                 case LSIG_Enum.SHORT_TIME:
-                case LSIG_Enum.INST:
+                case LSIG_Enum.INSTANTANEOUS:
                     iNumTraces = m_Curve?.mBreakerData?.m_LTTraces?.m_Traces?.Count ?? -1;
                     if (iNumTraces > 0)
                         bHasScript = m_Curve.mBreakerData.m_LTTraces.m_Traces[0].GetTraceType() == OPdbTrace.TraceType.CURVE_TRACETYPE_SCRIPT;
@@ -121,7 +121,7 @@ namespace Spi4000App
             ToCurvePointArray(ref g.Data.BreakerInfo.MaxGndCurve, ltLineArray);
             float fLTBase = (float)g.LongTimeElement.SensorMultiple;
 
-            if (bd.m_LTPickup.m_ePickupDef == OPdbPickupData.PICKUP_DEF.PICKUPDEF_DISCRETE)
+            if (bd.m_LTPickup.m_ePickupDef == OPdbPickupData.PICKUP_DEF.PICKUP_DEF_DISCRETE)
             {
                 foreach (OPdbDiscreteData discr in bd.m_LTPickup.m_DiscreteData)
                 {
@@ -144,11 +144,11 @@ namespace Spi4000App
                     g.Data.BreakerInfo.I2tOptions = "none";
             }
 
-            if (LTTrace != null && LTTrace.traceType == OPdbTrace.TraceType.CURVE_TRACETYPE_LINEAR)
+            if (LTTrace != null && LTTrace.traceType == OPdbTrace.TraceType.CURVE_TRACETYPE_POINTS)
             {
                 bHasLinear = true;
             }
-            if (STTrace != null && STTrace.traceType == OPdbTrace.TraceType.CURVE_TRACETYPE_LINEAR)
+            if (STTrace != null && STTrace.traceType == OPdbTrace.TraceType.CURVE_TRACETYPE_POINTS)
             {
                 bHasLinear = true;
             }

@@ -82,6 +82,18 @@ namespace Spi4000App
         X_GND_SENSOR = 4,
     }
 
+    /// <summary>
+    /// The slots of SpiModel.TimingPuTests under the names the breaker settings screen uses; each
+    /// equals its ELEMENTS value.
+    /// </summary>
+    public enum puType
+    {
+        SHORTTIME = (int)ELEMENTS.SHORT_TIME,
+        LONGTIME = (int)ELEMENTS.LONG_TIME,
+        INST = (int)ELEMENTS.INSTANT,
+        GROUNDFAULT = (int)ELEMENTS.GROUND_FAULT,
+    }
+
     public enum RegKey
     {
         CURVE_FILE = 0,

@@ -22,7 +22,7 @@ namespace Spi4000App
             InitializeComponent();
 
             // On the instrument the window has no border and fills the screen.
-            if (App.ThisIsMeggerHardware)
+            if (App.ThisIsDallenoHardware)
             {
                 this.WindowStyle = WindowStyle.None;
                 this.WindowState = WindowState.Maximized;
@@ -30,7 +30,7 @@ namespace Spi4000App
 
             // Creacion de UserControl FileExplorer
             // Add UserControl in Grid
-            MainGrid.Children.Add(GetMeggerFileExplorer(App.ThisIsMeggerHardware, App.usb));
+            MainGrid.Children.Add(GetMeggerFileExplorer(App.ThisIsDallenoHardware, App.usb));
         }
 
         /// <summary>

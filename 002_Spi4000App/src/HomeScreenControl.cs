@@ -124,7 +124,7 @@ namespace Spi4000App
 
         /// <summary>
         /// Only pick-list entries whose m_Extra equals type are offered. "SolidState" gives
-        /// SOLID_STATE, and any other value gives MOLDED_CASE.
+        /// AIR_FRAME, and any other value gives MOLDED_CASE.
         /// </summary>
         public void PickBreakerFile(string type)
         {
@@ -155,7 +155,7 @@ namespace Spi4000App
                         g.Data.ResetCurve();
                     }
                     g.Data.BreakerInfo.BreakerSource = SourceEnum.SCRIPT;
-                    g.Data.BreakerInfo.BreakerType = type == "SolidState" ? BreakerInfoClass.TypeEnum.SOLID_STATE : BreakerInfoClass.TypeEnum.MOLDED_CASE;
+                    g.Data.BreakerInfo.BreakerType = type == "SolidState" ? BreakerInfoClass.TypeEnum.AIR_FRAME : BreakerInfoClass.TypeEnum.MOLDED_CASE;
                     // m_Selection is non-null here, because fi came from m_Selection?.m_Obj and
                     // passed the null check.
                     g.Data.BreakerInfo.Manufacturer = p.m_Selection.m_Col1;

@@ -174,7 +174,7 @@ namespace Spi4000App
 
         /// <summary>
         /// Saves the culture, then launches a new Spi4000App.exe beside this assembly and shuts
-        /// this instance down. "/embedded" is passed only when App.ThisIsMeggerHardware is set.
+        /// this instance down. "/embedded" is passed only when App.ThisIsDallenoHardware is set.
         /// </summary>
         private void OKButton_Click(object sender, RoutedEventArgs e)
         {
@@ -186,7 +186,7 @@ namespace Spi4000App
                 var appPath = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
                 Process myProcess = new Process();
                 myProcess.StartInfo.FileName = System.IO.Path.Combine(appPath, "Spi4000App.exe");
-                myProcess.StartInfo.Arguments = (App.ThisIsMeggerHardware ? "/embedded" : "");
+                myProcess.StartInfo.Arguments = (App.ThisIsDallenoHardware ? "/embedded" : "");
                 myProcess.Start();
 
                 Application.Current.Shutdown();

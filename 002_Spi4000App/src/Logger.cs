@@ -15,7 +15,7 @@ namespace Spi4000App
 			m_Name = Name;
 			Logger.Log(Name + ":Start");
 			m_StartTime = Environment.TickCount;
-			Logger.Log("GUI: 1.214");
+			Logger.Log("GUI: " + g.Version);
 		}
 
 		~Profiler()

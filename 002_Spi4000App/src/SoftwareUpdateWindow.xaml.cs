@@ -23,7 +23,7 @@ namespace Spi4000App
 			InitializeComponent();
 			base.Owner = Application.Current.MainWindow;
 			LookForFile();
-			if (App.ThisIsMeggerHardware)
+			if (App.ThisIsDallenoHardware)
 			{
 				ButtonBrowes.Visibility = Visibility.Hidden;
 			}
@@ -167,7 +167,7 @@ namespace Spi4000App
 			if (ProposedFile != null)
 			{
 				string argStr = string.Empty;
-				if (App.ThisIsMeggerHardware)
+				if (App.ThisIsDallenoHardware)
 				{
 					argStr += $" /embedded /targetDrive={AppDomain.CurrentDomain.BaseDirectory[0]}";
 				}

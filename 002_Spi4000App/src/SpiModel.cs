@@ -198,14 +198,14 @@ namespace Spi4000App
         }
 
         /// <summary>
-        /// All six lists are cleared, then rebuilt from the four elements. Long time, short time
+        /// All eight lists are cleared, then rebuilt from the four elements. Long time, short time
         /// and instantaneous share the non-ground lists.
         /// </summary>
         public void UpdateResultsPoints()
         {
             for (int groundNdx = 0; groundNdx < 2; ++groundNdx)
             {
-                for (int phase = 0; phase < 3; ++phase)
+                for (int phase = 0; phase < g.NUM_PHASES; ++phase)
                 {
                     if (ResultPlotPoints[groundNdx, phase] == null)
                     {

@@ -359,7 +359,7 @@ namespace Spi4000App
             {
                 if (!g.ActiveTestRecord.IsTiming)
                 {
-                    if (g.activeTestMode != TestModes.TIME_RESPONSE)
+                    if (g.activeTestMode != ActiveTestMode.CONTINUOUS)
                     {
                         return true;
                     }

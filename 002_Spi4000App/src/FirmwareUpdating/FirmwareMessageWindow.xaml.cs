@@ -21,9 +21,9 @@ namespace Spi4000App.FirmwareUpdating
             InitializeComponent();
             MessageLable.Content = message;
             FirmwareUpdateButton.Content = firmwareMessage;
-            // When App.ThisIsMeggerHardware is set, the Close button is hidden, so declining means
+            // When App.ThisIsDallenoHardware is set, the Close button is hidden, so declining means
             // closing the window itself.
-            CloseButton.Visibility = App.ThisIsMeggerHardware ? Visibility.Collapsed : Visibility.Visible;
+            CloseButton.Visibility = App.ThisIsDallenoHardware ? Visibility.Collapsed : Visibility.Visible;
             
             // Pass null or empty to offer only the firmware button.
             if (string.IsNullOrEmpty(softWareMessage))

@@ -267,7 +267,7 @@ namespace Spi4000App.FirmwareUpdating
                 }));
 
 
-                PelneRix.MsFirmwareUpdating.FirmwareUpdatingWindow FUW = new PelneRix.MsFirmwareUpdating.FirmwareUpdatingWindow(ProposedFile.FullName, meggerDeviceInfo, g.DeviceFilterList, App.ThisIsMeggerHardware);
+                PelneRix.MsFirmwareUpdating.FirmwareUpdatingWindow FUW = new PelneRix.MsFirmwareUpdating.FirmwareUpdatingWindow(ProposedFile.FullName, meggerDeviceInfo, g.DeviceFilterList, App.ThisIsDallenoHardware);
                 FUW.ShowDialog();
             }
         }
