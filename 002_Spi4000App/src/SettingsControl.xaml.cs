@@ -67,7 +67,7 @@ namespace Spi4000App
             Console.WriteLine(str);
             try
             {
-                Marshal.GetActiveObject(progID);
+                COMHelper.getActiveObject(progID);
             }
             catch (Exception e)
             {
