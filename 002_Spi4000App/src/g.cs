@@ -148,10 +148,16 @@ namespace Spi4000App
             get { return ActiveScreen == SCREENS.REPORT; }
         }
 
+        /// <summary>
+        /// App.AppDataPath, unless another folder is set (as the tests do: App is a WPF type).
+        /// </summary>
         public static string ProgramData
         {
-            get { return App.AppDataPath; }
+            get { return m_ProgramData ?? AppDataPath(); }
+            set { m_ProgramData = value; }
         }
+        private static string m_ProgramData;
+        private static string AppDataPath() { return App.AppDataPath; }
         public static string FirmwareFolder
         {
             get { return Path.Combine(ProgramData, "Firmware"); }
