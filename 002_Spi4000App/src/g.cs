@@ -20,7 +20,7 @@ namespace Spi4000App
     /// the manual view model, which writes the active element's parameters. No WPF object is made
     /// here, so the data classes can be used without a window.
     /// </summary>
-    public static class g
+    public static partial class g
     {
         public static TagMapCollection m_TagMap = new TagMapCollection();
 
@@ -167,12 +167,6 @@ namespace Spi4000App
         {
             get { return Path.Combine(ProgramData, "AutoSave.pdbXml"); }
         }
-
-        /// <summary>
-        /// The tag map as last read from the PowerDB form; empty until the PowerDB interface
-        /// reads one.
-        /// </summary>
-        public static string LastTagMapFromForm = "";
 
         #endregion
 
@@ -780,45 +774,6 @@ namespace Spi4000App
                 bi.TripUnit = RegistryReadStr(RegKey.TRIP_UNIT, bi.TripUnit);
                 bi.CurveName = RegistryReadStr(RegKey.CURVE_NAME, bi.CurveName);
             }
-        }
-
-        #endregion
-
-        #region PowerDB
-
-        // The PowerDB form interface (started with /Pdb) is another part of the program. Until it
-        // is joined here these members do nothing and report that no form is linked.
-
-        public static object m_PdbFormTagEditor;
-
-        public static bool ConnectToPowerDB()
-        {
-            return false;
-        }
-
-        public static void InitNewFormPowerDB()
-        {
-        }
-
-        public static bool PowerDBFormHasTagMap()
-        {
-            return false;
-        }
-
-        public static void ReadFromPowerDB()
-        {
-        }
-
-        public static void SetToPowerDB()
-        {
-        }
-
-        public static void CheckForNewPowerDBForm()
-        {
-        }
-
-        public static void ReadPowerDBTagMap(bool bForce)
-        {
         }
 
         #endregion
