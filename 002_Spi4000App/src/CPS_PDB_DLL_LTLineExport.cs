@@ -161,8 +161,12 @@ namespace Spi4000App
 		{
             Int32 schema = (Int32)GND_SCHEMA_TYPES.CURRENT_GND_TRACE_SCHEMA;
 			w.Write(schema);
-			SerializeSaveToDatabaseTrace(w);
+			base.SerializeSaveToDatabase(w);
 
+		}
+		public override TraceType GetTraceType()
+		{
+			return TraceType.CURVE_TRACETYPE_GND;
 		}
 	}
 

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using SevenZip.Compression.LZMA;
 
 namespace Spi4000App
 {
@@ -202,6 +204,23 @@ namespace Spi4000App
             // Integer division, so SrcSize 40000 gives 2000 * 21 + 65536 = 107536. The uint
             // arithmetic wraps for very large sizes.
             return (SrcSize / 20) * 21 + 65536;
+        }
+        /// <summary>
+        /// LZMA-packs Src in the layout OPdbCurveData reads back: the 5 coder property bytes, a 0 byte that marks the
+        /// data as packed, the unpacked length as an Int64, then the LZMA stream.
+        /// </summary>
+        private void ZipBufferToByteArray(byte[] Src, ref byte[] Dst)
+        {
+            using (MemoryStream InStream = new MemoryStream(Src))
+            using (MemoryStream OutStream = new MemoryStream((int)CalcDestSize((uint)Src.Length)))
+            {
+                Encoder encoder = new Encoder();
+                encoder.WriteCoderProperties(OutStream);
+                OutStream.WriteByte(0);
+                OutStream.Write(BitConverter.GetBytes((long)Src.Length), 0, 8);
+                encoder.Code(InStream, OutStream, Src.Length, -1, null);
+                Dst = OutStream.ToArray();
+            }
         }
         public void ConvertToCurveBinBytes(byte[] BasePayload, int CurveSchema, out byte[] ModifiedPayload)
         {

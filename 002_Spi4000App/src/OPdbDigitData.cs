@@ -181,7 +181,7 @@ namespace Spi4000App
             w.Write(Empty ? 0 : 1); //Write a non-zero if its not empty
             if (!Empty)
             {
-                w.Write(m_BackgroundFileName);
+                OStringHelper.WriteASCIIString(w, m_BackgroundFileName);
                 w.Write(m_dBgRectTop);
                 w.Write(m_dBgRectBottom);
                 w.Write(m_dBgRectLeft);

@@ -146,7 +146,7 @@ namespace Spi4000App
                     w.Write(Info.m_fMultiple);
                     w.Write(Info.m_fPctTolMax);
                     w.Write(Info.m_fPctTolMin);
-                    w.Write(Info.m_Alias);
+                    OStringHelper.WriteASCIIString(w, Info.m_Alias);
                 }
             }
         }

@@ -38,11 +38,12 @@ namespace Spi4000App
 			return TraceType.CURVE_TRACETYPE_EQUATION;
         }
 
-		public void SerializeSaveToDatabase(BinaryWriter w)
+		public override void SerializeSaveToDatabase(BinaryWriter w)
 		{
             Int32 schema = (Int32)SCHEMA_TYPES.CURRENT_EQ_TRACE_SCHEMA;
 			w.Write(schema);
-			w.Write(m_Equation);
+			BaseSaveToDatabase(w);
+			OStringHelper.WriteASCIIString(w, m_Equation);
 			w.Write(m_fStartX);
 			w.Write(m_fEndX);
 		}

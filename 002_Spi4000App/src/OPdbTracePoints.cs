@@ -57,10 +57,11 @@ namespace Spi4000App
 		/// Each point takes 16 bytes, X before Y, in the order the constructor reads them. Both
 		/// lists must be non-null.
 		/// </summary>
-		public void SerializeSaveToDatabase(BinaryWriter w)
+		public override void SerializeSaveToDatabase(BinaryWriter w)
 		{
             Int32 schema = (Int32)SCHEMA_TYPES.CURRENT_POINT_TRACE_SCHEMA;
 			w.Write(schema);
+			BaseSaveToDatabase(w);
             Int32 JustPts = m_XYData.Count;
 			w.Write(JustPts);
 			for (Int32 i = 0; i < JustPts; ++i)
