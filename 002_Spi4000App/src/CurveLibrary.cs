@@ -2,11 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-<<<<<<< HEAD
 using SevenZip.Compression.LZMA;
-=======
 using GlobalVarsAccessor = Spi4000App.g;
->>>>>>> w4
 
 namespace Spi4000App
 {
