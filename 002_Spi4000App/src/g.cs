@@ -347,7 +347,9 @@ namespace Spi4000App
 
         public static void Help(string text)
         {
-            mg.Message(text);
+            HelpWindow help = new HelpWindow(Main);
+            help.HelpText = text;
+            help.ShowDialog();
         }
 
         /// <summary>
@@ -384,11 +386,12 @@ namespace Spi4000App
 
         /// <summary>
         /// Adds every value of current's enum type, in numeric order and under its Str text, so
-        /// that RetVal is the chosen value.
+        /// that RetVal is the chosen value. width is the picker's button width: the window is
+        /// made at least that wide.
         /// </summary>
         public static void AddToPicker(Picker p, Enum current, double width)
         {
-            p.Width = width;
+            p.MinWidth = width;
             foreach (Enum value in Enum.GetValues(current.GetType()))
             {
                 p.Items.Add(new PickerItem(Str(value), value));
