@@ -20,7 +20,7 @@ namespace Spi4000App
     /// the manual view model, which writes the active element's parameters. No WPF object is made
     /// here, so the data classes can be used without a window.
     /// </summary>
-    public static class g
+    public static partial class g
     {
         public static TagMapCollection m_TagMap = new TagMapCollection();
 
@@ -173,12 +173,6 @@ namespace Spi4000App
         {
             get { return Path.Combine(ProgramData, "AutoSave.pdbXml"); }
         }
-
-        /// <summary>
-        /// The tag map as last read from the PowerDB form; empty until the PowerDB interface
-        /// reads one.
-        /// </summary>
-        public static string LastTagMapFromForm = "";
 
         #endregion
 
@@ -353,7 +347,9 @@ namespace Spi4000App
 
         public static void Help(string text)
         {
-            mg.Message(text);
+            HelpWindow help = new HelpWindow(Main);
+            help.HelpText = text;
+            help.ShowDialog();
         }
 
         /// <summary>
@@ -390,11 +386,12 @@ namespace Spi4000App
 
         /// <summary>
         /// Adds every value of current's enum type, in numeric order and under its Str text, so
-        /// that RetVal is the chosen value.
+        /// that RetVal is the chosen value. width is the picker's button width: the window is
+        /// made at least that wide.
         /// </summary>
         public static void AddToPicker(Picker p, Enum current, double width)
         {
-            p.Width = width;
+            p.MinWidth = width;
             foreach (Enum value in Enum.GetValues(current.GetType()))
             {
                 p.Items.Add(new PickerItem(Str(value), value));
@@ -786,45 +783,6 @@ namespace Spi4000App
                 bi.TripUnit = RegistryReadStr(RegKey.TRIP_UNIT, bi.TripUnit);
                 bi.CurveName = RegistryReadStr(RegKey.CURVE_NAME, bi.CurveName);
             }
-        }
-
-        #endregion
-
-        #region PowerDB
-
-        // The PowerDB form interface (started with /Pdb) is another part of the program. Until it
-        // is joined here these members do nothing and report that no form is linked.
-
-        public static object m_PdbFormTagEditor;
-
-        public static bool ConnectToPowerDB()
-        {
-            return false;
-        }
-
-        public static void InitNewFormPowerDB()
-        {
-        }
-
-        public static bool PowerDBFormHasTagMap()
-        {
-            return false;
-        }
-
-        public static void ReadFromPowerDB()
-        {
-        }
-
-        public static void SetToPowerDB()
-        {
-        }
-
-        public static void CheckForNewPowerDBForm()
-        {
-        }
-
-        public static void ReadPowerDBTagMap(bool bForce)
-        {
         }
 
         #endregion
