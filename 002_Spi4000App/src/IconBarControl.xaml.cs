@@ -177,7 +177,7 @@ namespace Spi4000App
                         {
                             Microsoft.Win32.OpenFileDialog openFileDlg = new Microsoft.Win32.OpenFileDialog();
                             openFileDlg.Filter = PowerDbXmlFilter;
-                            if (App.ThisIsMeggerHardware)
+                            if (App.ThisIsDallenoHardware)
                                 openFileDlg.InitialDirectory = Path.Combine(g.ProgramData, "Results");
                             Nullable<bool> result = openFileDlg.ShowDialog();
                             if (result == true)
@@ -204,7 +204,7 @@ namespace Spi4000App
 
                         string filename = "";
                         bool fileNameFlag = false;
-                        if (App.ThisIsMeggerHardware)
+                        if (App.ThisIsDallenoHardware)
                         {
                             // Year, day, then month with no leading zero, then the time, so each
                             // save gets a new default name.

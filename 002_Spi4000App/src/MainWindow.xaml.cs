@@ -74,7 +74,7 @@ namespace Spi4000App
         /// </summary>
         public SpiMainWindow()
         {
-            if (App.ThisIsMeggerHardware)
+            if (App.ThisIsDallenoHardware)
             {
                 WindowStyle = WindowStyle.None;//These all shut off the taskbar and any other things, like exit and minimize
                 WindowState = WindowState.Maximized;//Makes it Fill the whole screen
@@ -93,6 +93,7 @@ namespace Spi4000App
 
             //Initializes All code before run
             InitializeComponent();
+            ScreenControl.ContentTemplateSelector = screenTemplateSelector;
             g.Main = this;
             // The run bar shares row 1 with the screen, and the high Z-index keeps it drawn above
             // the screen content.
@@ -263,13 +264,13 @@ namespace Spi4000App
             // for each selected extension. For example, "Run1" with both types selected gives
             // Run1.pdbXml and Run1.csv. The name must be non-empty with no invalid file name
             // characters.
-            if (App.ThisIsMeggerHardware && string.IsNullOrWhiteSpace(FileName))
+            if (App.ThisIsDallenoHardware && string.IsNullOrWhiteSpace(FileName))
             {
                 List<string> typeList = new List<string>();
                 typeList.Add(".pdbXml");//Hooks to what the user selects from the drop down
                 typeList.Add(".csv");
 
-                EntryBoxAndListOptions aDialog = new EntryBoxAndListOptions(App.ThisIsMeggerHardware, Spi4000App.Properties.Resources.NameFileMessage, FileName, true, typeList);//Opens up the Save Dialog
+                EntryBoxAndListOptions aDialog = new EntryBoxAndListOptions(App.ThisIsDallenoHardware, Spi4000App.Properties.Resources.NameFileMessage, FileName, true, typeList);//Opens up the Save Dialog
                 aDialog.ShowDialog();
 
                 if (aDialog.OkClicked)//If the user Clicks OK
@@ -365,7 +366,7 @@ namespace Spi4000App
 				// when exactly one answered and this is the instrument's own hardware; otherwise
 				// the picker dialog is shown.
 				await Task.Delay(350);//Delays the scanner for 350 miliseconds
-				if (picker.MeggerDevices.Count == 1 && App.ThisIsMeggerHardware)
+				if (picker.MeggerDevices.Count == 1 && App.ThisIsDallenoHardware)
 				{
 					g.spiInterface.DeviceInfo = picker.MeggerDevices[0];
 				}
@@ -429,6 +430,7 @@ namespace Spi4000App
             {
                 m_BackgroundQryThread = new Thread(BackgroundQryMethod);
                 m_BackgroundQryThread.Name = "BackgroundQry";
+                m_BackgroundQryThread.IsBackground = true;
                 m_BackgroundQryThread.Start();
 
                 Closing += new CancelEventHandler(MainWindow_Closing);
