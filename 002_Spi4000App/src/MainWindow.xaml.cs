@@ -93,7 +93,6 @@ namespace Spi4000App
 
             //Initializes All code before run
             InitializeComponent();
-            ScreenControl.ContentTemplateSelector = screenTemplateSelector;
             g.Main = this;
             // The run bar shares row 1 with the screen, and the high Z-index keeps it drawn above
             // the screen content.
