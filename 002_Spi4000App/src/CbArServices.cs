@@ -296,7 +296,7 @@ namespace Spi4000App
         public PelneRix.TagMapRecord m_PhFramePfeTag = new PelneRix.TagMapRecord("Phase-to-Frame Pass/Fail", "PhFramePfe", "", g.m_TagMap);
         public PelneRix.TagMapRecord m_LineLoadPfeTag = new PelneRix.TagMapRecord("Line-to-Load Pass/Fail", "LineLoadPfe", "", g.m_TagMap);
         public PelneRix.TagMapRecord m_IrUnitTag = new PelneRix.TagMapRecord("Isulation Resistance Unit", "IrUnit", "", g.m_TagMap);
-        public PelneRix.TagMapRecord m_CommentsTag = new PelneRix.TagMapRecord("Isulation Resistance Comments", "IrUnit", "", g.m_TagMap);
+        public PelneRix.TagMapRecord m_CommentsTag = new PelneRix.TagMapRecord("Isulation Resistance Comments", "IrComments", "", g.m_TagMap);
 
         public InsulationResistanceRecord[] m_Record = new InsulationResistanceRecord[3];
         public PelneRix.PFE _Pfe = PelneRix.PFE.Fail;

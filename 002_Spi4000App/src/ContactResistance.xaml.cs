@@ -59,6 +59,11 @@ namespace Spi4000App
             g.SetToPowerDB();
         }
 
+        private void OnTextEntry(object sender, RoutedEventArgs e)
+        {
+            mg.AlphaEntryBoxMouseDown(sender, e);
+        }
+
         private void OnCrPassFail(object sender, MouseButtonEventArgs e)
         {
             PFE pfe = PassFailEmpty.Select();
@@ -90,7 +95,7 @@ namespace Spi4000App
                     m_d.m_bForceCommentsVisible = false;
                 if (p.RetValStr == Properties.Resources.ClearData)
                     if (mg.Message(Properties.Resources.AreYouSureToClearTest, true))
-                        g.Data.m_InsulationResistanceData.Clear();
+                        g.Data.m_ContactResistanceData.Clear();
             }
             // This runs whether or not the picker was confirmed.
             g.Main.Refresh();

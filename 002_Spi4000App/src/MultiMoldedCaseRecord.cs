@@ -86,11 +86,17 @@ namespace Spi4000App
             }
         }
 
+        /// <summary>
+        /// The breaker's result: the fold of its phase rows, so one failed phase fails it.
+        /// </summary>
         public PelneRix.PFE m_Pfe
         {
             get
             {
-                return PFE.Blank;
+                PFE pfe = PFE.Blank;
+                foreach (McPerPhase p in m_PerPhase)
+                    pfe.Update(p.m_Pfe);
+                return pfe;
             }
         }
 

@@ -8,6 +8,7 @@ using PelneRix;
 namespace Spi4000App {
     public partial class NameplateControl : BaseScreen {
         public NameplateControl () {
+            DynamicXamlControl.SetTagMap (g.m_TagMap);
             InitializeComponent ();
             Refresh ();
         }
@@ -21,6 +22,10 @@ namespace Spi4000App {
             Header.Refresh();
             Nameplate.Refresh();
             Inspection.Refresh();
+            // The report shows the inspection form on its own, after the settings, and prints no
+            // Edit button.
+            Inspection.Visibility = g.InReport ? Visibility.Collapsed : Visibility.Visible;
+            EditButton.Visibility = mg.m_bPrintingReport ? Visibility.Collapsed : Visibility.Visible;
         }
         private void ToggleCheckBox (object sender, MouseButtonEventArgs e) {
             // Toggles the text between nothing and capital X

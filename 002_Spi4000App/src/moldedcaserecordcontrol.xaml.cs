@@ -20,7 +20,11 @@ namespace Spi4000App
     #endregion
 
     #region Elements
-     public PlayValueVar m_ActiveCell;
+     /// <summary>
+     /// The cell whose test runs now; static, since a refresh rebuilds the record controls before
+     /// the screen's OnTestDone writes the result into it.
+     /// </summary>
+     public static PlayValueVar m_ActiveCell;
     #endregion
 
     #region Event Handlers
@@ -94,8 +98,8 @@ namespace Spi4000App
       }
 
       RampPopup rampDlg = new RampPopup();
-      // Start the ramp at 95% of the lower tolerance limit; a tolerance of 10 gives (100 + 10) *
-      // 0.95 = 104.5%.
+      // Start the ramp at 95% of the lower tolerance limit; the signed tolerance of -10 gives
+      // (100 - 10) * 0.95 = 85.5% of the rating.
       g.ActiveElementObj.controlParms.fStartCurrentPercent = (100.0 + mcr.m_InstMinTolerance) * 0.95;
       g.ActiveElementObj.controlParms.fMaxCurrent = mcr.m_InstRating * 1.5;
 
@@ -108,10 +112,9 @@ namespace Spi4000App
       if (g.ActiveElementObj.controlParms.fRampPulseMs == 0)
         g.ActiveElementObj.controlParms.fRampPulseMs = 100;
 
-      // Uses the start percent as left by ValidateStartPercent. With a tolerance of 10 and a start
-      // of 104.5, 0.9 * 1.045 = 0.9405, so an instantaneous rating of 1000 requests 940.5.
-      double dRatioPickup = 1.0 - (mcr.m_InstMinTolerance / 100.0);
-      double dRampPickup = dRatioPickup * (g.ActiveElementObj.controlParms.fStartCurrentPercent / 100.0);
+      // The start percent is of the rating, so an instantaneous rating of 1000 with a start of
+      // 85.5 requests 855, below the 900 lower limit.
+      double dRampPickup = g.ActiveElementObj.controlParms.fStartCurrentPercent / 100.0;
       g.ActiveElementObj.controlParms.fRequestedCurrent = mcr.m_InstRating * dRampPickup;
 
       bool? b = rampDlg.ShowDialog();

@@ -90,6 +90,10 @@ namespace Spi4000App
 
         public override void Refresh( )
         {
+            Nameplate.Refresh();
+            Settings.Refresh();
+            AltSettings.Refresh();
+            Inspection.Refresh();
             this.Resistance.Refresh();
             ContactResistance.Refresh();
 
