@@ -288,7 +288,7 @@ namespace Spi4000App
             else//Manual
             {
                 m_CommentsTag.Set("ManualComment" + unit, "", "");
-                m_CommentsTag.Set("ManualTestName" + unit, "", "");
+                m_TestNameTag.Set("ManualTestName" + unit, "", "");
                 m_MinTag.Set("ManualMin" + unit, "", "");
                 m_MaxTag.Set("ManualMax" + unit, "", "");
                 m_MultiplePercentTag.Set("ManualPer" + unit, "", "");
@@ -910,7 +910,12 @@ namespace Spi4000App
             g.m_TagMap.Remove(this.m_MinTag);
             g.m_TagMap.Remove(this.m_MaxTag);
             g.m_TagMap.Remove(this.m_MultiplePercentTag);
-            g.m_TagMap.Remove(this.m_CurrentTag);
+            g.m_TagMap.Remove(this.m_TestNameTag);
+            g.m_TagMap.Remove(this.m_ManualCurrentTag);
+            g.m_TagMap.Remove(this.m_RowVisibleTag);
+            g.m_TagMap.Remove(this.m_OverRideRowVisibleTag);
+            g.m_TagMap.Remove(this.m_TimingModeTag);
+            g.m_TagMap.Remove(this.m_CommentsTag);
             g.m_TagMap.Remove(m_RangeTag);
             foreach (AfAlTestPoint tp in Phase)
                 tp.ClearTags();
