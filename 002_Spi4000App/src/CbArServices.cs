@@ -303,6 +303,9 @@ namespace Spi4000App
 
         public InsulationResistanceData()
         {
+            // Clear data puts the unit back to megohms, as the contact resistance unit goes back
+            // to micro-ohms.
+            m_IrUnitTag.m_ResetValue = "M";
             m_IrUnit = "M";
             m_EquipmentTempTag.m_WriteEmpty = false;
             m_TcfTag.m_WriteEmpty = false;

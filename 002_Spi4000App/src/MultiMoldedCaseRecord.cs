@@ -32,8 +32,9 @@ namespace Spi4000App
         protected TagMapRecord m_CommentsTag;
         /// <summary>
         /// The tolerance tags are static, so every breaker record shares one min/max percentage
-        /// pair. Changing it on any record moves the limits for all of them. The reset values of
-        /// -10 and 10 give a band of plus or minus 10 percent around the instantaneous rating.
+        /// pair. Changing it on any record moves the limits for all of them. They start at their
+        /// reset values, -10 and 10, a band of plus or minus 10 percent around the instantaneous
+        /// rating.
         /// </summary>
         protected static TagMapRecord m_InstMinToleranceTag = new TagMapRecord
             (
@@ -44,7 +45,7 @@ namespace Spi4000App
                 true,
                 null
             )
-        { m_ResetValue = "-10" };
+        { m_ResetValue = "-10", m_sValue = "-10" };
         protected static TagMapRecord m_InstMaxToleranceTag = new TagMapRecord
             (
                 @"Molded Case Max Tolerance",
@@ -54,7 +55,7 @@ namespace Spi4000App
                 true,
                 null
             )
-        { m_ResetValue = "10" };
+        { m_ResetValue = "10", m_sValue = "10" };
         /// <summary>
         /// Example: "Breaker 2 of 5 : Main", using the 1-based position in the parent. The
         /// identification part is dropped when it is empty. The setter discards its value, so the
