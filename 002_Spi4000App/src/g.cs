@@ -303,17 +303,24 @@ namespace Spi4000App
         public static void OnNameplate() { SetScreen(SCREENS.NAMEPLATE); }
         public static void OnResistance() { SetScreen(SCREENS.RESISTANCE); }
         public static void OnBreakerSettings() { SetScreen(SCREENS.BREAKER_SETTINGS); }
-        public static void OnMoldedCase() { SetScreen(SCREENS.MOLDED_CASE); }
+        public static void OnMoldedCase() { ShowElement(ELEMENTS.MOLDED_CASE, SCREENS.MOLDED_CASE); }
         public static void OnHardwareTesting() { SetScreen(SCREENS.HW_TESTING); }
 
         /// <summary>
         /// Shows the report and lays it out at once, so that File > Print can print
-        /// ReportsViewReference right after.
+        /// ReportsViewReference right after. For printing it is laid out at its whole height
+        /// rather than the screen's, so that all of it goes into the PDF.
         /// </summary>
         public static void OnViewReport()
         {
             SetScreen(SCREENS.REPORT);
             Main.UpdateLayout();
+            if (mg.m_bPrintingReport && ReportsViewReference != null)
+            {
+                double width = ReportsViewReference.ActualWidth;
+                ReportsViewReference.Measure(new Size(width, double.PositiveInfinity));
+                ReportsViewReference.Arrange(new Rect(0, 0, width, ReportsViewReference.DesiredSize.Height));
+            }
         }
 
         public static void OnManual() { ShowElement(ELEMENTS.MANUAL, SCREENS.MANUAL_SCREEN); }
