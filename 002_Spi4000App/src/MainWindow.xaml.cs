@@ -429,6 +429,7 @@ namespace Spi4000App
             {
                 m_BackgroundQryThread = new Thread(BackgroundQryMethod);
                 m_BackgroundQryThread.Name = "BackgroundQry";
+                m_BackgroundQryThread.IsBackground = true;
                 m_BackgroundQryThread.Start();
 
                 Closing += new CancelEventHandler(MainWindow_Closing);
