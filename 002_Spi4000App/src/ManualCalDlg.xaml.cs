@@ -434,7 +434,7 @@ namespace Spi4000App
 
                 g.spiInterface.SetCal(0, MeterRange, SubRange, m_CalPoint.Offset, m_CalPoint.Gain);
 
-                m_LastCalPoint = m_CalPoint;
+                m_LastCalPoint = m_CalPoint.Clone();
 
                 Refresh();
             }

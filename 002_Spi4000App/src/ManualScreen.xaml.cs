@@ -361,8 +361,8 @@ namespace Spi4000App
                 }
 
                 g.ActiveElementObj.controlParms.fPercentOutput = PowerWheel.PercentOut;
-                // For example, a 50% wheel setting gives 24.0 × 0.5 = 12.0.
-                g.spiInterface.fLastTap = 24.0 * (PowerWheel.PercentOut / 100.0);
+                // For example, a 50% wheel setting gives 24 × 0.5 = 12.0.
+                g.spiInterface.fLastTap = g.NUM_TAPS * (PowerWheel.PercentOut / 100.0);
                 
 
 

@@ -393,9 +393,9 @@ namespace Spi4000App
             double taps = controlParms.fPercentOutput / 100.0 * g.NUM_TAPS;
 
             // 100% is very close to 31.99 but we don't want to kick that up to 32...
-            if (controlParms.fPercentOutput == 100.0) taps = 23.98;
+            if (controlParms.fPercentOutput == 100.0) taps = g.NUM_TAPS - 0.02;
 
-            // Set the upper limit of 24....
+            // Set the upper limit of NUM_TAPS....
             if (taps > g.NUM_TAPS) taps = g.NUM_TAPS;
 
             // tap is the upper 32-bit word
@@ -551,9 +551,9 @@ namespace Spi4000App
             double taps = controlParms.fPercentOutput / 100.0 * g.NUM_TAPS;
 
             // 100% is very close to 31.99 but we don't want to kick that up to 32...
-            if (controlParms.fPercentOutput == 100.0) taps = 23.98;
+            if (controlParms.fPercentOutput == 100.0) taps = g.NUM_TAPS - 0.02;
 
-            // Set the upper limit of 24....
+            // Set the upper limit of NUM_TAPS....
             if (taps > g.NUM_TAPS) taps = g.NUM_TAPS;
 
             // tap is the upper 32-bit word
@@ -598,9 +598,9 @@ namespace Spi4000App
             double taps = controlParms.fPercentOutput / 100.0 * g.NUM_TAPS;
 
             // 100% is very close to 31.99 but we don't want to kick that up to 32...
-            if (controlParms.fPercentOutput == 100.0) taps = 23.98;
+            if (controlParms.fPercentOutput == 100.0) taps = g.NUM_TAPS - 0.02;
 
-            // Set the upper limit of 24....
+            // Set the upper limit of NUM_TAPS....
             if (taps > g.NUM_TAPS) taps = g.NUM_TAPS;
 
             // tap is the upper 32-bit word
@@ -692,7 +692,7 @@ namespace Spi4000App
                     // 7999; the attempt on m_Port - 1 ends the recursion.
                     if (Port != m_Port - 1)
                     {
-                        Open(Port - 1);
+                        bOk = Open(Port - 1);
                     }
                     else
                     {
