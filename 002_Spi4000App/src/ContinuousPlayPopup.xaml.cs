@@ -1,3 +1,4 @@
+using PelneRix;
 using System.Windows;
 using System.Windows.Controls;
 

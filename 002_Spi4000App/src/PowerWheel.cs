@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using PelneRix;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;

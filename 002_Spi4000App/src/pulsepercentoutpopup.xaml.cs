@@ -1,3 +1,4 @@
+using PelneRix;
 using System.Windows;
 
 namespace Spi4000App
