@@ -136,7 +136,7 @@ namespace Spi4000App
 
 		private void OnMeterRange(object sender, RoutedEventArgs e)
 		{
-			Picker picker = new Picker(new List<string>() { "50,000A", "5,000A", "500A", "50A" }, 200);
+			Picker picker = new Picker(new List<string>(g.Settings.RangeStrings), 200);
 			bool? result = picker.ShowDialog();
 			if (result == true)
 			{

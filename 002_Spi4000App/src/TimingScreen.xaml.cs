@@ -260,6 +260,7 @@ namespace Spi4000App
                 if (te.NumTimingPoints() > 1)
                 {
                     var rec = timings[timings.Count - 1];
+                    rec.ClearTags();
                     timings.RemoveAt(timings.Count - 1);
                 }
                 else
