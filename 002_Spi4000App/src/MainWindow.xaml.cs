@@ -93,6 +93,7 @@ namespace Spi4000App
 
             //Initializes All code before run
             InitializeComponent();
+            ScreenControl.ContentTemplateSelector = screenTemplateSelector;
             g.Main = this;
             // The run bar shares row 1 with the screen, and the high Z-index keeps it drawn above
             // the screen content.
@@ -429,6 +430,7 @@ namespace Spi4000App
             {
                 m_BackgroundQryThread = new Thread(BackgroundQryMethod);
                 m_BackgroundQryThread.Name = "BackgroundQry";
+                m_BackgroundQryThread.IsBackground = true;
                 m_BackgroundQryThread.Start();
 
                 Closing += new CancelEventHandler(MainWindow_Closing);
