@@ -188,6 +188,8 @@ namespace Spi4000App
                                 // the read fails.
                                 g.RegistryWriteStr(RegKey.PDB_LAST_DIR, g.LastPdbXmlDir);
                                 g.ReadFile(openFileDlg.FileName);
+                                // Redraws so the screens show what was read.
+                                g.Main.Refresh();
                             }
                         }
                         break;
