@@ -296,13 +296,16 @@ namespace Spi4000App
         public PelneRix.TagMapRecord m_PhFramePfeTag = new PelneRix.TagMapRecord("Phase-to-Frame Pass/Fail", "PhFramePfe", "", g.m_TagMap);
         public PelneRix.TagMapRecord m_LineLoadPfeTag = new PelneRix.TagMapRecord("Line-to-Load Pass/Fail", "LineLoadPfe", "", g.m_TagMap);
         public PelneRix.TagMapRecord m_IrUnitTag = new PelneRix.TagMapRecord("Isulation Resistance Unit", "IrUnit", "", g.m_TagMap);
-        public PelneRix.TagMapRecord m_CommentsTag = new PelneRix.TagMapRecord("Isulation Resistance Comments", "IrUnit", "", g.m_TagMap);
+        public PelneRix.TagMapRecord m_CommentsTag = new PelneRix.TagMapRecord("Isulation Resistance Comments", "IrComments", "", g.m_TagMap);
 
         public InsulationResistanceRecord[] m_Record = new InsulationResistanceRecord[3];
         public PelneRix.PFE _Pfe = PelneRix.PFE.Fail;
 
         public InsulationResistanceData()
         {
+            // Clear data puts the unit back to megohms, as the contact resistance unit goes back
+            // to micro-ohms.
+            m_IrUnitTag.m_ResetValue = "M";
             m_IrUnit = "M";
             m_EquipmentTempTag.m_WriteEmpty = false;
             m_TcfTag.m_WriteEmpty = false;
