@@ -70,7 +70,7 @@ namespace Spi4000App
                     if (ComboBoxDisplayList[i].StartsWith(selectedCulture.Substring(0, 2)))
                     {
                         tempLanguageAnCultureList.Add(ComboBoxDisplayList[i]);
-                        if (ComboBoxDisplayList[i].StartsWith(selectedCulture))
+                        if (ComboBoxDisplayList[i].StartsWith(selectedCulture + UnitSeperator, StringComparison.Ordinal))
                         {
                             Default_SelectedIndex = tempLanguageAnCultureList.Count - 1;
                         }
