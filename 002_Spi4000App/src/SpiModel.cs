@@ -51,6 +51,7 @@ namespace Spi4000App
         public MultiMoldedCaseCollection m_MultiMoldedCaseRecords = new MultiMoldedCaseCollection();
 
         public HeaderData HeaderInfo = new HeaderData();
+        public CompanyInfo m_CompanyInfo = new CompanyInfo();
         public TraceSelection traceSelection = new TraceSelection();
 
         /// <summary>

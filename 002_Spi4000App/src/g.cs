@@ -63,7 +63,10 @@ namespace Spi4000App
         public static CurveFileList m_CurveFileList;
         public static CurveLibraryLoader curveLoader;
         public static FirmwareUpdating.FirmwareUpdatingEntryPoint firmwareUpdate;
-        public static reportControl ReportsViewReference;
+        /// <summary>
+        /// The report screen (a reportControl sets itself here), which File > Print prints.
+        /// </summary>
+        public static System.Windows.Controls.UserControl ReportsViewReference;
         public static object ActiveScreenViewModel;
         public static TestRecord ActiveTestRecord;
 

@@ -83,9 +83,9 @@ namespace Spi4000.Tests
         public void ConditionalAlternateTagResolvesAndReadsBack()
         {
             TagMapCollection map = new TagMapCollection();
-            TagMapRecord mode = new TagMapRecord("Settings Mode", "SettingsMode", "Button", map) { m_ResetValue = "AS_TESTED" };
-            TagMapRecord sensor = new TagMapRecord("Sensor Rating", "SensorRating", "Text1_1", map) { m_MapToString = "SettingsMode==AS_TESTED?Text1_1:Text2_1" };
-            TagMapRecord altSensor = new TagMapRecord("Alt Sensor Rating", "AltSensorRating", "Text2_1", map) { m_MapToString = "SettingsMode==AS_TESTED?Text2_1:Text1_1" };
+            TagMapRecord mode = new TagMapRecord("Settings Mode", "TestSettingsMode", "Button", map) { m_ResetValue = "AS_TESTED" };
+            TagMapRecord sensor = new TagMapRecord("Sensor Rating", "SensorRating", "Text1_1", map) { m_MapToString = "TestSettingsMode==AS_TESTED?Text1_1:Text2_1" };
+            TagMapRecord altSensor = new TagMapRecord("Alt Sensor Rating", "AltSensorRating", "Text2_1", map) { m_MapToString = "TestSettingsMode==AS_TESTED?Text2_1:Text1_1" };
             TagMapRecord.bUseAltTags = true;
 
             mode.m_sValue = "AS_TESTED";
