@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Globalization;
 using Spi4000App;
 
@@ -99,6 +100,36 @@ namespace Spi4000.Tests
             finally
             {
                 g.Data.BreakerInfo.BreakerSource = source;
+            }
+        }
+
+        [Fact]
+        public void TimingRecord_LimitsComeFromTheTripCurvesAtItsCurrent()
+        {
+            BreakerInfoClass bi = g.Data.BreakerInfo;
+            SourceEnum source = bi.BreakerSource;
+            List<CurvePoint> min = bi.MinICurve, max = bi.MaxICurve;
+            try
+            {
+                bi.BreakerSource = SourceEnum.SCRIPT;
+                bi.MinICurve = new List<CurvePoint> { new CurvePoint(600, 100), new CurvePoint(2400, 25) };
+                bi.MaxICurve = new List<CurvePoint> { new CurvePoint(600, 200), new CurvePoint(2400, 50) };
+                TestElement element = new TestElement(ELEMENTS.SHORT_TIME, true);
+                element.m_ePickupMode = PICKUP_MODE.AMPS;
+                element.m_PickupFactor = "800";
+                TestRecord timing = new TestRecord(true, 1, element);
+
+                Assert.Equal(1200, timing.Current, 9);   // 150 % of the 800 A pickup
+                Assert.Equal(50, timing.Min, 6);
+                Assert.Equal(100, timing.Max, 6);
+                Assert.True(timing.IsPass(75));
+                Assert.False(timing.IsPass(120));
+            }
+            finally
+            {
+                bi.BreakerSource = source;
+                bi.MinICurve = min;
+                bi.MaxICurve = max;
             }
         }
 
