@@ -19,6 +19,7 @@ namespace Spi4000App {
             // Nulling DataContext first forces the bindings to re-read BreakerInfo even when it is
             // the same instance.
             this.DataContext = g.Data.BreakerInfo;
+            RunFormScript();
             Header.Refresh();
             Nameplate.Refresh();
             Inspection.Refresh();
@@ -26,6 +27,19 @@ namespace Spi4000App {
             // Edit button.
             Inspection.Visibility = g.InReport ? Visibility.Collapsed : Visibility.Visible;
             EditButton.Visibility = mg.m_bPrintingReport ? Visibility.Collapsed : Visibility.Visible;
+        }
+        /// <summary>
+        /// Runs the form script's CustomHeaderOnChange, which sets the lists that the forms'
+        /// pickers read through GetVar (ConditionList, CleanLubeList). Where the script host is
+        /// missing, or the script fails, the lists stay as they were.
+        /// </summary>
+        private void RunFormScript () {
+            try {
+                dynamic script = CurveHelper.GetScriptObject ();
+                script.AddObject ("tm", new FormScriptTags (), false);
+                script.AddCode (g.Data.BreakerInfo.m_Script);
+                script.Run ("CustomHeaderOnChange");
+            } catch { }
         }
         private void ToggleCheckBox (object sender, MouseButtonEventArgs e) {
             // Toggles the text between nothing and capital X
@@ -191,6 +205,16 @@ YES|1|DIVIDER|||MAROON|||
                     Refresh ();
                 }
             }
+        }
+    }
+
+    /// <summary>
+    /// The form script's "tm": SetVar keeps a value in a tag of that name, where the forms read it.
+    /// </summary>
+    [System.Runtime.InteropServices.ComVisible (true)]
+    public class FormScriptTags {
+        public void SetVar (string name, string value) {
+            (g.m_TagMap.FindTag (name) ?? new TagMapRecord (name, g.m_TagMap)).m_sValue = value;
         }
     }
 }
