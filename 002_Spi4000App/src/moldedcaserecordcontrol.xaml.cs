@@ -1,6 +1,7 @@
 using PelneRix;
 using Spi4000App.Properties;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -161,6 +162,9 @@ namespace Spi4000App
           if (mg.Message(Properties.Resources.DeleteBreakerPrompt, true) == true)
           {
             g.Data.m_MultiMoldedCaseRecords.Remove(m);
+            // Its tags leave the map too; the breakers after it take over its row numbers.
+            foreach (TagMapRecord t in g.m_TagMap.Where(t => t.m_Parent == m).ToList())
+              g.m_TagMap.Remove(t);
             g.Main.Refresh();
 
           }
