@@ -148,10 +148,16 @@ namespace Spi4000App
             get { return ActiveScreen == SCREENS.REPORT; }
         }
 
+        /// <summary>
+        /// App.AppDataPath, unless another folder is set (as the tests do: App is a WPF type).
+        /// </summary>
         public static string ProgramData
         {
-            get { return App.AppDataPath; }
+            get { return m_ProgramData ?? AppDataPath(); }
+            set { m_ProgramData = value; }
         }
+        private static string m_ProgramData;
+        private static string AppDataPath() { return App.AppDataPath; }
         public static string FirmwareFolder
         {
             get { return Path.Combine(ProgramData, "Firmware"); }
@@ -354,7 +360,9 @@ namespace Spi4000App
 
         public static void Help(string text)
         {
-            mg.Message(text);
+            HelpWindow help = new HelpWindow(Main);
+            help.HelpText = text;
+            help.ShowDialog();
         }
 
         /// <summary>
@@ -391,11 +399,12 @@ namespace Spi4000App
 
         /// <summary>
         /// Adds every value of current's enum type, in numeric order and under its Str text, so
-        /// that RetVal is the chosen value.
+        /// that RetVal is the chosen value. width is the picker's button width: the window is
+        /// made at least that wide.
         /// </summary>
         public static void AddToPicker(Picker p, Enum current, double width)
         {
-            p.Width = width;
+            p.MinWidth = width;
             foreach (Enum value in Enum.GetValues(current.GetType()))
             {
                 p.Items.Add(new PickerItem(Str(value), value));
