@@ -314,19 +314,12 @@ namespace Spi4000App
 
         /// <summary>
         /// Shows the report and lays it out at once, so that File > Print can print
-        /// ReportsViewReference right after. For printing it is laid out at its whole height
-        /// rather than the screen's, so that all of it goes into the PDF.
+        /// ReportsViewReference right after.
         /// </summary>
         public static void OnViewReport()
         {
             SetScreen(SCREENS.REPORT);
             Main.UpdateLayout();
-            if (mg.m_bPrintingReport && ReportsViewReference != null)
-            {
-                double width = ReportsViewReference.ActualWidth;
-                ReportsViewReference.Measure(new Size(width, double.PositiveInfinity));
-                ReportsViewReference.Arrange(new Rect(0, 0, width, ReportsViewReference.DesiredSize.Height));
-            }
         }
 
         public static void OnManual() { ShowElement(ELEMENTS.MANUAL, SCREENS.MANUAL_SCREEN); }

@@ -17,7 +17,11 @@ namespace PdbFormViewerLib
 
         public void SavePDFForControl(FrameworkElement control, string pdfPath)
         {
+            // A control that scrolls, as the report does, is laid out at its whole height so that all
+            // of it is drawn; its parent lays it out again afterwards.
             control.UpdateLayout();
+            control.Measure(new Size(control.ActualWidth, double.PositiveInfinity));
+            control.Arrange(new Rect(0, 0, control.ActualWidth, control.DesiredSize.Height));
             Rect bounds = new Rect(0, 0, control.ActualWidth, control.ActualHeight);
 
             // Drawn through a brush so that the control's own offset in its parent does not shift it.
@@ -30,6 +34,7 @@ namespace PdbFormViewerLib
             RenderTargetBitmap bitmap = new RenderTargetBitmap((int)Math.Ceiling(bounds.Width * Dpi / 96),
                 (int)Math.Ceiling(bounds.Height * Dpi / 96), Dpi, Dpi, PixelFormats.Pbgra32);
             bitmap.Render(visual);
+            (VisualTreeHelper.GetParent(control) as UIElement)?.InvalidateMeasure();
 
             PngBitmapEncoder png = new PngBitmapEncoder();
             png.Frames.Add(BitmapFrame.Create(bitmap));
