@@ -148,10 +148,16 @@ namespace Spi4000App
             get { return ActiveScreen == SCREENS.REPORT; }
         }
 
+        /// <summary>
+        /// App.AppDataPath, unless another folder is set (as the tests do: App is a WPF type).
+        /// </summary>
         public static string ProgramData
         {
-            get { return App.AppDataPath; }
+            get { return m_ProgramData ?? AppDataPath(); }
+            set { m_ProgramData = value; }
         }
+        private static string m_ProgramData;
+        private static string AppDataPath() { return App.AppDataPath; }
         public static string FirmwareFolder
         {
             get { return Path.Combine(ProgramData, "Firmware"); }
@@ -297,7 +303,7 @@ namespace Spi4000App
         public static void OnNameplate() { SetScreen(SCREENS.NAMEPLATE); }
         public static void OnResistance() { SetScreen(SCREENS.RESISTANCE); }
         public static void OnBreakerSettings() { SetScreen(SCREENS.BREAKER_SETTINGS); }
-        public static void OnMoldedCase() { SetScreen(SCREENS.MOLDED_CASE); }
+        public static void OnMoldedCase() { ShowElement(ELEMENTS.MOLDED_CASE, SCREENS.MOLDED_CASE); }
         public static void OnHardwareTesting() { SetScreen(SCREENS.HW_TESTING); }
 
         /// <summary>
