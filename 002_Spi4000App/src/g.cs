@@ -20,7 +20,7 @@ namespace Spi4000App
     /// the manual view model, which writes the active element's parameters. No WPF object is made
     /// here, so the data classes can be used without a window.
     /// </summary>
-    public static class g
+    public static partial class g
     {
         public static TagMapCollection m_TagMap = new TagMapCollection();
 
@@ -151,10 +151,16 @@ namespace Spi4000App
             get { return ActiveScreen == SCREENS.REPORT; }
         }
 
+        /// <summary>
+        /// App.AppDataPath, unless another folder is set (as the tests do: App is a WPF type).
+        /// </summary>
         public static string ProgramData
         {
-            get { return App.AppDataPath; }
+            get { return m_ProgramData ?? AppDataPath(); }
+            set { m_ProgramData = value; }
         }
+        private static string m_ProgramData;
+        private static string AppDataPath() { return App.AppDataPath; }
         public static string FirmwareFolder
         {
             get { return Path.Combine(ProgramData, "Firmware"); }
@@ -170,12 +176,6 @@ namespace Spi4000App
         {
             get { return Path.Combine(ProgramData, "AutoSave.pdbXml"); }
         }
-
-        /// <summary>
-        /// The tag map as last read from the PowerDB form; empty until the PowerDB interface
-        /// reads one.
-        /// </summary>
-        public static string LastTagMapFromForm = "";
 
         #endregion
 
@@ -306,7 +306,7 @@ namespace Spi4000App
         public static void OnNameplate() { SetScreen(SCREENS.NAMEPLATE); }
         public static void OnResistance() { SetScreen(SCREENS.RESISTANCE); }
         public static void OnBreakerSettings() { SetScreen(SCREENS.BREAKER_SETTINGS); }
-        public static void OnMoldedCase() { SetScreen(SCREENS.MOLDED_CASE); }
+        public static void OnMoldedCase() { ShowElement(ELEMENTS.MOLDED_CASE, SCREENS.MOLDED_CASE); }
         public static void OnHardwareTesting() { SetScreen(SCREENS.HW_TESTING); }
 
         /// <summary>
@@ -786,45 +786,6 @@ namespace Spi4000App
                 bi.TripUnit = RegistryReadStr(RegKey.TRIP_UNIT, bi.TripUnit);
                 bi.CurveName = RegistryReadStr(RegKey.CURVE_NAME, bi.CurveName);
             }
-        }
-
-        #endregion
-
-        #region PowerDB
-
-        // The PowerDB form interface (started with /Pdb) is another part of the program. Until it
-        // is joined here these members do nothing and report that no form is linked.
-
-        public static object m_PdbFormTagEditor;
-
-        public static bool ConnectToPowerDB()
-        {
-            return false;
-        }
-
-        public static void InitNewFormPowerDB()
-        {
-        }
-
-        public static bool PowerDBFormHasTagMap()
-        {
-            return false;
-        }
-
-        public static void ReadFromPowerDB()
-        {
-        }
-
-        public static void SetToPowerDB()
-        {
-        }
-
-        public static void CheckForNewPowerDBForm()
-        {
-        }
-
-        public static void ReadPowerDBTagMap(bool bForce)
-        {
         }
 
         #endregion
