@@ -9,6 +9,35 @@ namespace Spi4000.Tests
     public class CurveTests
     {
         [Fact]
+        public void TripTimeIsInterpolatedLogLogOnTheBand()
+        {
+            List<CurvePoint> band = new List<CurvePoint> { new CurvePoint(1, 100), new CurvePoint(10, 1) };
+
+            // Halfway between 1 and 10 on a log axis is halfway between 100 and 1.
+            Assert.Equal(10, CurveHelper.TimeFromCurrent(band, Math.Sqrt(10)), 6);
+            // Beyond the last point of the band there is no trip time.
+            Assert.Equal(0, CurveHelper.TimeFromCurrent(band, 20));
+        }
+
+        [Fact]
+        public void ScriptOptionStringsBecomePickLists()
+        {
+            TestElement st = g.ShortTimeElement;
+
+            // Range form: a step with tenths gives one decimal and a blank setting takes the default.
+            st.m_PickupFactor = "";
+            CurveHelper.ParseParm(ELEMENTS.SHORT_TIME, "min:1.5,max:3,step:0.5,default:2", true);
+            Assert.Equal(new List<string> { "1.5", "2.0", "2.5", "3.0" }, st.m_PickupFactorList);
+            Assert.Equal("2", st.m_PickupFactor);
+
+            // Values form: the list as written, and a setting already made is kept.
+            st.m_PickupFactor = "4";
+            CurveHelper.ParseParm(ELEMENTS.SHORT_TIME, "default:2,Values:2,4,6", true);
+            Assert.Equal(new List<string> { "2", "4", "6" }, st.m_PickupFactorList);
+            Assert.Equal("4", st.m_PickupFactor);
+        }
+
+        [Fact]
         public void LogLineFollowsItsSlopeThroughItsPoint()
         {
             LogLine line = new LogLine(-2, 1, 100);
