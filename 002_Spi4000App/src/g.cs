@@ -713,6 +713,19 @@ namespace Spi4000App
             {
                 return;
             }
+            if (MakeRowsRead())
+            {
+                m_TagMap.ReadFromFile(path);
+            }
+            Data.BreakerInfo.UpdateCurveAfterRead(false);
+        }
+
+        /// <summary>
+        /// Makes the manual records and molded case breakers that the row counts just read call
+        /// for; true when any was made, so that the caller reads again into them.
+        /// </summary>
+        private static bool MakeRowsRead()
+        {
             int nManual = Data.m_ManualNumRows;
             int nMoldedCase = Data.m_MoldedCaseNumRows;
             bool bAdded = false;
@@ -728,11 +741,7 @@ namespace Spi4000App
                 bAdded = true;
             }
             Data.m_MultiMoldedCaseRecords.Refresh();
-            if (bAdded)
-            {
-                m_TagMap.ReadFromFile(path);
-            }
-            Data.BreakerInfo.UpdateCurveAfterRead(false);
+            return bAdded;
         }
 
         private const string RegPath = @"Software\Dalleno\SPI4000";

@@ -90,20 +90,7 @@ namespace Spi4000App
             try
             {
                 pdb.ReadTags(m_TagMap, Settings.UseAlternateTags);
-                bool bAdded = false;
-                while (Data.m_ManualRecords.Count < Data.m_ManualNumRows)
-                {
-                    Data.m_ManualRecords.NewRecord();
-                    bAdded = true;
-                }
-                Data.m_ManualRecords.Refresh();
-                while (Data.m_MultiMoldedCaseRecords.Count < Data.m_MoldedCaseNumRows)
-                {
-                    Data.m_MultiMoldedCaseRecords.NewRecord();
-                    bAdded = true;
-                }
-                Data.m_MultiMoldedCaseRecords.Refresh();
-                if (bAdded)
+                if (MakeRowsRead())
                 {
                     pdb.ReadTags(m_TagMap, Settings.UseAlternateTags);
                 }
