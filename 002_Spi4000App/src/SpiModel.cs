@@ -314,6 +314,10 @@ namespace Spi4000App
                 if (!bUserPreference)
                 {   // if the nameplate data is not kept, the breaker is reset to generic as well...
                     {
+                        // The rows' tags leave the map with them, so that a file read next fills
+                        // the rows it makes.
+                        foreach (PelneRix.TagMapRecord t in g.m_TagMap.Where(t => g.Data.m_ManualRecords.Contains(t.m_Parent as ManualRecordData) || g.Data.m_MultiMoldedCaseRecords.Contains(t.m_Parent as MultiMoldedCaseRecord)).ToList())
+                            g.m_TagMap.Remove(t);
                         g.Data.m_ManualRecords.Clear();
                         g.Data.m_MultiMoldedCaseRecords.Clear();
                         g.Data.SetToGeneric();
