@@ -656,8 +656,8 @@ namespace Spi4000App
         protected void RunBackgroundContinuousPercentOut()//Generates a constant flow of current at a specified % output through the breaker
         {
             m_bUseSlidingAc = true;//Fed into GetI();
-            // Converts percent output to a tap value on a 0–24 scale. For example, 50% gives 12.0.
-            g.spiInterface.fLastTap = 24.0 * (g.ActiveElementObj.controlParms.fPercentOutput / 100.0);
+            // Converts percent output to a tap value on a 0–NUM_TAPS scale. For example, 50% of 24 taps gives 12.0.
+            g.spiInterface.fLastTap = g.NUM_TAPS * (g.ActiveElementObj.controlParms.fPercentOutput / 100.0);
             Logger.Log("In background Continuous percent out ");
             g.spiInterface.SetRange(g.ActiveElementObj.controlParms.MeterRange);
             PullSettingsIntoTestParams(g.ActiveElementObj.controlParms);
