@@ -1,5 +1,5 @@
-// Namespaces that the program's files import. Nothing in them is used yet; each holds one small
-// type so that it exists.
+// Namespaces that the program's files import. The program uses nothing in PelneRix.Resources and
+// PelneRix.IconSpace; each holds one small type so that it exists.
 
 namespace PelneRix.Resources
 {

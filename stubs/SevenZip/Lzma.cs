@@ -5,9 +5,11 @@ using SharpCompress.Compressors.LZMA;
 
 namespace SevenZip
 {
+    /// <summary>
+    /// The type of the coders' progress argument; the callers pass null.
+    /// </summary>
     public interface ICodeProgress
     {
-        void SetProgress(long inSize, long outSize);
     }
 }
 

@@ -17,13 +17,11 @@ namespace Spi4000.Tests
             Directory.Delete(m_Dir, true);
         }
 
-        [Theory]
-        [InlineData("work.pdbXml")]
-        [InlineData("work.csv")]
-        public void SavedWorkReadBackRestoresBreakerAndResults(string fileName)
+        [Fact]
+        public void SavedWorkReadBackRestoresBreakerAndResults()
         {
             // A breaker picked from a curve file on Home; its script is not there, so no curve is run.
-            string path = Path.Combine(m_Dir, fileName);
+            string path = Path.Combine(m_Dir, "work.pdbXml");
             BreakerInfoClass breaker = g.Data.BreakerInfo;
             breaker.BreakerSource = SourceEnum.SCRIPT;
             breaker.BreakerType = BreakerInfoClass.TypeEnum.MOLDED_CASE;

@@ -6,6 +6,9 @@ using Spi4000App;
 
 namespace Spi4000.Tests
 {
+    // The script options are parsed into g's elements, and g fills TagMapRecord.s_tagMap when it
+    // starts, so these run with the other tag-map tests.
+    [Collection("TagMap")]
     public class CurveTests
     {
         [Fact]

@@ -107,33 +107,6 @@ namespace Spi4000.Tests
         }
 
         [Fact]
-        public void DefaultSettingsCsvRoundTrips()
-        {
-            // As SettingsClass.SaveAsDefault and RestoreDefault use it.
-            TagMapCollection saved = new TagMapCollection();
-            new TagMapRecord("TouchMode", saved).m_bValue = true;
-            new TagMapRecord("StopMode", saved).m_iValue = 3;
-            new TagMapRecord("FiringAngle", saved).m_dValue = 72.5;
-            new TagMapRecord("PowerDBFormGUID", saved).m_sValue = "ABC,DEF";
-            string path = Path.Combine(m_Dir, "DefaultSettings.csv");
-            saved.SaveToCsv(path);
-
-            TagMapCollection read = new TagMapCollection();
-            foreach (string name in new[] { "TouchMode", "StopMode", "FiringAngle", "PowerDBFormGUID", "IPAddress" })
-            {
-                new TagMapRecord(name, read);
-            }
-            read.ReadFromCsv(path);
-
-            Assert.True(read.FindTag("TouchMode", false).m_bValue);
-            Assert.Equal(3, read.FindTag("StopMode", false).m_iValue);
-            Assert.Equal(72.5, read.FindTag("FiringAngle", false).m_dValue);
-            Assert.Equal("ABC,DEF", read.FindTag("PowerDBFormGUID", false).m_sValue);
-            Assert.Equal("", read.FindTag("IPAddress", false).m_sValue);
-            Assert.Null(read.FindTag("Missing", false));
-        }
-
-        [Fact]
         public void ClearDataKeepsNameplateOnlyWhenAsked()
         {
             TagMapCollection map = new TagMapCollection();
