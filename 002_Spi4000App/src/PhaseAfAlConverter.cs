@@ -27,10 +27,11 @@ namespace Spi4000App
 			string s = parameter.ToString();
 			ParsePhaseAfAl(s, out phase, out afal);
 			bool color = s.EndsWith("|Color");
-			// An untested cell shows the play mark that starts its test.
+			// An untested cell shows the play mark that starts its test. A converter's result is
+			// not converted again, so the colour goes to Foreground as a brush.
 			if (rec.Phase[(int)phase].AfAl[(int)afal].IsEmpty())
-				return color ? "Black" : "▶";
-			return color ? rec.PassFailColor(phase, afal) : rec.ValStr(phase, afal);
+				return color ? System.Windows.Media.Brushes.Black : "▶";
+			return color ? new System.Windows.Media.BrushConverter().ConvertFromString(rec.PassFailColor(phase, afal)) : rec.ValStr(phase, afal);
 		}
 
 		public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
