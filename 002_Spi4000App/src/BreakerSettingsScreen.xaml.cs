@@ -61,7 +61,7 @@ namespace Spi4000App
         }
 
         /// <summary>
-        /// The setting-set flag is reset to false whenever the mode is None.
+        /// The setting-set flag is reset to false whenever the mode is AS_TESTED.
         /// </summary>
         private bool m_bSetting2Active = false ;
 
@@ -716,11 +716,11 @@ namespace Spi4000App
             if (P.ShowDialog() == true) {
                 SettingModeEnum PrevMode = g.Data.BreakerInfo.m_SettingMode ; 
                 // RetVal is cast straight to SettingModeEnum, so the four picker entries must stay
-                // in the enum's order, with the normal entry mapping to None.
+                // in the enum's order, with the normal entry mapping to AS_TESTED.
                 g.Data.BreakerInfo.m_SettingMode = (SettingModeEnum)P.RetVal ; 
                 if (g.Data.BreakerInfo.m_SettingMode == SettingModeEnum.AS_TESTED)
                     m_bSetting2Active = false;
-                // Cloning happens only when moving from None into a dual mode. Switching between
+                // Cloning happens only when moving from AS_TESTED into a dual mode. Switching between
                 // two dual modes keeps the alternate values already entered.
                 if (PrevMode == SettingModeEnum.AS_TESTED && g.Data.BreakerInfo.m_SettingMode != SettingModeEnum.AS_TESTED)
                     CloneMainSettings();

@@ -1,5 +1,5 @@
-// Namespaces that App.xaml.cs imports. Nothing in them is used yet; each holds one small type so
-// that it exists.
+// Namespaces that App.xaml.cs imports. Nothing in them is used; each holds one small type so
+// that the namespace exists.
 
 namespace Spi4000App.Other
 {
