@@ -679,12 +679,12 @@ namespace Spi4000App
         protected void RunBackgroundContinuous()
         {
             Logger.Log("In background Continuous");
-            PullSettingsIntoTestParams(g.ActiveElementObj.controlParms);
+            PullSettingsIntoTestParams(g.spiInterface.controlParms);
             RunFindI();
             if (g.OkToContinue())
             {
                 // Converts seconds to milliseconds. For example, 2.5 s gives a 2500 ms rest.
-                double usRestPeriod = g.ActiveElementObj.controlParms.fPretestSeconds * 1000;//Takes the rest time and converts into milliseconds
+                double usRestPeriod = g.spiInterface.controlParms.fPretestSeconds * 1000;//Takes the rest time and converts into milliseconds
                 Stopwatch RestTimer = new Stopwatch();
                 RestTimer.Start();
                 // The meter range is captured before the rest and set again just before the
@@ -778,7 +778,7 @@ namespace Spi4000App
         protected void RunBackgroundPulseRamp()
         {
             g.spiInterface.MeasuredCurrent = 0;
-            PullSettingsIntoTestParams(g.ActiveElementObj.controlParms);
+            PullSettingsIntoTestParams(g.spiInterface.controlParms);
             Logger.Log("In background Pulse Ramp");
             RunFindI();
             if (g.OkToContinue())
@@ -794,7 +794,7 @@ namespace Spi4000App
             double CurrentRequestedCurrent = g.ActiveElementObj.controlParms.fRequestedCurrent;
             g.Sleep(500);
             Logger.Log("In run pulse Ramp");
-            g.spiInterface.Pickup(g.ActiveElementObj.controlParms.fRestCycles);
+            g.spiInterface.Pickup(g.spiInterface.controlParms.fRestCycles);
             DateTime StepStartTime = DateTime.Now;
             g.spiInterface.State = SpiInterface.STATE.IDLE;
             while (g.bExit == false)
