@@ -83,7 +83,7 @@ namespace Spi4000Sim
                         return "ok";
                     case "QCFG":
                         return "Unit:SPI4000,SN:" + SerialNumber + ",HW:1.0,FW:" + FirmwareVersion +
-                            ",DSP:1,DSPRev:1.0,SCR:1,SCRRev:1.0,Build:1,CertDate:2024-01-15,LineMode:" + m_LineMode + ",BuildNum:1";
+                            ",DSP:1,DSPRev:1.0,SCR:1,SCRRev:1.0,Build:1,CertDate:2024-01-15,LineMode:" + m_LineMode + ",BuildNum:4001";
                     case "LineInputMode":
                         int mode = int.Parse(a[1]);
                         if (mode != 240 && mode != 480)
