@@ -13,7 +13,7 @@ namespace Spi4000App
         {
             get
             {
-                if (g.UseAlternatePulseTime())
+                if (g.UseAlternatePulseTime(this))
                 {
                     return PulseCyclesInfoAlternate;
                 }
@@ -239,7 +239,7 @@ namespace Spi4000App
                 // The setter writes the same field the getter reads, so the two branches must stay
                 // paired. Only the number is returned; the unit lives in the unit list.
                 double d = fPulseCycles;
-                if (g.UseAlternatePulseTime())
+                if (g.UseAlternatePulseTime(this))
                 {
                     d = fTimingPulseCycles;
                 }
@@ -250,7 +250,7 @@ namespace Spi4000App
                 // Both the unit text and the number are taken from the one input string. The unit
                 // is trimmed before it is stored.
                 string s = PelneRix.mg.RemoveNumber(value).Trim();
-                if (g.UseAlternatePulseTime())
+                if (g.UseAlternatePulseTime(this))
                 {
                     PulseCyclesInfoAlternate.m_Unit = s;
                     fTimingPulseCycles = PelneRix.mg.DoubleTryParseStrip(value);

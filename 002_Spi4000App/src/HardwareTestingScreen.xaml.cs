@@ -150,24 +150,37 @@ namespace Spi4000App
 			g.spiInterface.ClearData();
 		}
 
+		/// <summary>
+		/// PWM and TAP share one percent output: TestPulse sends its fraction of a tap for PWM and
+		/// its whole taps for TAP.
+		/// </summary>
 		private void OnSetPWMPercent(object sender, RoutedEventArgs e)
 		{
-
+			NumberPad numpad = new NumberPad() { Description = Properties.Resources.PercentOfTotalOutput };
+			numpad.m_InitialValue = g.ActiveElementObj.controlParms.fPercentOutput.ToString("N2") + " %";
+			numpad.ShowDialog();
+			if (numpad.ResultValue != numpad.Discard)
+			{
+				g.ActiveElementObj.controlParms.fPercentOutput = numpad.GetResultAsDouble();
+				PowerWheel.Refresh();
+			}
 		}
 
 		private void OnSetTapPercent(object sender, RoutedEventArgs e)
         {
-
+			OnSetPWMPercent(sender, e);
         }
 
 		private void OnPlayPWMPercent(object sender, RoutedEventArgs e)
 		{
-
+			g.ActiveElementObj.controlParms.hardwareTestMode = ControlParms.HardwareTestMode.TPWM;
+			g.Main.TestPulse(g.ActiveElementObj.controlParms);
 		}
 
 		private void OnPlayTapPercent(object sender, RoutedEventArgs e)
 		{
-
+			g.ActiveElementObj.controlParms.hardwareTestMode = ControlParms.HardwareTestMode.TTAP;
+			g.Main.TestPulse(g.ActiveElementObj.controlParms);
 		}
 
 		public override void FastRefresh(double I)

@@ -302,6 +302,12 @@ namespace Spi4000App
         }
         //---------------------------------------------------------
         //---------------------------------------------------------
+        public Visibility InputVoltageVisible
+        {
+            get { return g.Settings.IsShowInputVoltage ? Visibility.Visible : Visibility.Collapsed; }
+        }
+        //---------------------------------------------------------
+        //---------------------------------------------------------
         public string IncrementStr
         {
             // One decimal, so 2 shows as "2.0 %".

@@ -613,7 +613,7 @@ namespace Spi4000App
             double pulseMs = CyToMs(controlParms.fPulseCycles);
 
             // Timing pulse cycles replace the pulse cycles when this is true.
-            if (g.UseAlternatePulseTime())
+            if (g.UseAlternatePulseTime(controlParms))
             {
                 pulseMs = CyToMs(controlParms.fTimingPulseCycles);
             }
@@ -1156,7 +1156,8 @@ namespace Spi4000App
 
         /// <summary>
         /// Reads one byte at a time up to the ";" terminator, which is dropped. An empty reply
-        /// counts as an error, so a timeout or a bare ";" sets ConnectionLost outside simulation.
+        /// counts as an error, so a timeout or a bare ";" sets ConnectionLost outside simulation;
+        /// a reply clears it unless the read ended in an error.
         /// </summary>
         public string Read()
         {
@@ -1202,6 +1203,7 @@ namespace Spi4000App
             if (ResultStr != "")
             {
                 Logger.Log("< " + ResultStr);
+                ConnectionLost = false;
             }
             else
             {

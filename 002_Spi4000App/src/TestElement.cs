@@ -1224,6 +1224,11 @@ namespace Spi4000App
             }
         }
 
+        public Visibility InputVoltageVisible
+        {
+            get { return g.Settings.IsShowInputVoltage ? Visibility.Visible : Visibility.Collapsed; }
+        }
+
         public string Temperatures
         {
             get

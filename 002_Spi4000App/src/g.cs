@@ -207,12 +207,13 @@ namespace Spi4000App
         }
 
         /// <summary>
-        /// True when pulses last fTimingPulseCycles: for a pulse set up on the manual screen, and for
-        /// a timing row of the short time, instantaneous or ground element on the timing screen.
+        /// True when pulses of parms last fTimingPulseCycles: for a pulse set up on the manual screen,
+        /// and for a timing row of the short time, instantaneous or ground element on the timing
+        /// screen.
         /// </summary>
-        public static bool UseAlternatePulseTime()
+        public static bool UseAlternatePulseTime(ControlParms parms)
         {
-            if (ActiveElementObj.controlParms.bUseTimingPulseCycles)
+            if (parms.bUseTimingPulseCycles)
             {
                 return true;
             }

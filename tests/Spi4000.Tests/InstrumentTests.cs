@@ -81,6 +81,31 @@ namespace Spi4000.Tests
         }
 
         [Fact]
+        public void RunAfterAReadWithNothingPendingReachesItsEnd()
+        {
+            // Settings reads with nothing pending; the link still answers, so the run goes on.
+            m_Spi.Read();
+            ControlParms parms = new ControlParms { fRequestedCurrent = 2000, fPercentOutput = 2, fConvergencePercent = 1, fMaxCurrent = 10000 };
+            Run(ActiveTestMode.FINDI, parms, m_Spi.FindI);
+
+            Assert.Equal(SpiInterface.STATE.DONE, m_Spi.State);
+            Assert.False(m_Spi.ConnectionLost);
+        }
+
+        [Fact]
+        public void CalibrationPulseKeepsItsCyclesAfterAManualMomentaryPulse()
+        {
+            // A momentary pulse on the manual screen leaves the active element on timing pulse
+            // cycles (8); the calibration dialog's own parameters pulse 30 cycles, 0.5 s at 60 Hz.
+            g.ActiveElementObj.controlParms.bUseTimingPulseCycles = true;
+            Run(ActiveTestMode.PULSE, new ControlParms { fPulseCycles = 30, fPercentOutput = 2 }, m_Spi.Pulse);
+            g.ActiveElementObj.controlParms.bUseTimingPulseCycles = false;
+
+            Assert.Equal(SpiInterface.STATE.DONE, m_Spi.State);
+            Assert.Equal(0.5, m_Spi.TestTime, 2);
+        }
+
+        [Fact]
         public void TimingRunEndsInATripWithItsTimeLatched()
         {
             // Five times the stand-in breaker's 1000 A pickup trips on its short-time band, 0.2 s.
