@@ -164,6 +164,7 @@ namespace Spi4000App
                     // Model comes first and Family second, separated by one space.
                     g.Data.BreakerInfo.TripUnit = fi.m_Model + " " + fi.m_Family;
                     g.Data.BreakerInfo.CurveFile = g.RegistryReadStr(RegKey.CURVE_FILE, filePath);
+                    g.Data.ResetCurve();
                     CurveHelper.LoadCurve();
                     g.SetScreen(SCREENS.BREAKER_SETTINGS);
                 }
