@@ -47,15 +47,22 @@ Sub AddPoint(isMax, x, y)
     End If
 End Sub
 
-' One band with X rising: pickups scaled by k, times by tk.
+' One band with X rising: pickups scaled by k, times by tk. An element set Off has pickup 0 and is
+' left out; without instantaneous the band ends at 100x long time pickup.
 Sub PhaseBand(isMax, k, tk, clearTime)
-    Dim lt, st, inst, ltBand, stBand, m, t
+    Dim lt, st, inst, xEnd, ltBand, stBand, m, t
     lt = Settings.LT_PU * k
     st = Settings.ST_PU * Settings.LT_PU * k
     inst = Settings.INST_PU * k
-    If st <= lt Or st > inst Then st = inst
+    xEnd = lt * 100
+    If inst > 0 Then xEnd = inst
     ltBand = Num(Settings.LTBand) * tk
     stBand = Num(Settings.STBand) * tk
+    ' m is where the long time slope comes down to the short time delay. With I2t in, short time
+    ' follows that slope down to its delay; a short time no faster than long time is left out.
+    m = lt * Sqr(ltBand * 36 / stBand)
+    If Settings.I2T <> 0 And st > lt And st < m Then st = m
+    If st <= lt Or st > m Or st > xEnd Then st = xEnd
     Call AddPoint(isMax, lt, 10000)
     m = lt
     Do While m < st
@@ -64,24 +71,15 @@ Sub PhaseBand(isMax, k, tk, clearTime)
         Call AddPoint(isMax, m, t)
         m = m * 1.25
     Loop
-    t = ltBand * 36 / ((st / lt) ^ 2)
-    If Settings.I2T <> 0 Then
-        ' I2t in: the short time band follows the long time slope down to its delay.
-        Do While t > stBand And m < inst
-            Call AddPoint(isMax, m, t)
-            m = m * 1.25
-            t = ltBand * 36 / ((m / lt) ^ 2)
-        Loop
-        st = m
-    Else
-        Call AddPoint(isMax, st, t)
-    End If
-    If stBand < t Then
+    Call AddPoint(isMax, st, ltBand * 36 / ((st / lt) ^ 2))
+    If st < xEnd Then
         Call AddPoint(isMax, st, stBand)
-        Call AddPoint(isMax, inst, stBand)
+        Call AddPoint(isMax, xEnd, stBand)
     End If
-    Call AddPoint(isMax, inst, clearTime)
-    Call AddPoint(isMax, inst * 10, clearTime)
+    If inst > 0 Then
+        Call AddPoint(isMax, inst, clearTime)
+        Call AddPoint(isMax, inst * 10, clearTime)
+    End If
     p.LogLines = p.LogLines & "Phase band built, max=" & isMax & vbLf
 End Sub
 
