@@ -113,6 +113,9 @@ namespace Spi4000App
                 G.EasyTccPhase.Clear();
                 G.EasyTccGround.Clear();
 
+                // The source is set first: the sensor setter reloads the curve, and a script
+                // source would run again over the bands just split.
+                bInfo.BreakerSource = SourceEnum.IMPORTED;
                 bInfo.SensorOrFrameStr = Import.FrameSize;
                 bInfo.TapOrPlugRating = Import.SensorRating;
                 bInfo.Manufacturer = Import.Manufacturer;
@@ -131,8 +134,8 @@ namespace Spi4000App
                 // built.
                 G.Data.ValidateMultiple();
                 bInfo.IsCurveCurrent = true;
+                bInfo.IsGroundCurveCurrent = true;
                 G.Data.BreakerInfo.CreateDerivedCurves();
-                bInfo.BreakerSource = SourceEnum.IMPORTED;
                 bInfo.IsImportedCurve = true;
             }
         }
