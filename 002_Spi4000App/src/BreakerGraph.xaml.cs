@@ -18,7 +18,7 @@ namespace Spi4000App
         public event PropertyChangedEventHandler PropertyChanged;
 
         public bool IsPlotGround { get; set; }
-        public bool IsTraceSelectionVisible { get; set; }
+        public bool IsTraceSelectionVisible { get; set; } = true;
         public List<CurvePoint> MinLine { get; set; } = new List<CurvePoint>();
         public List<CurvePoint> MaxLine { get; set; } = new List<CurvePoint>();
         public List<CurvePoint> RefLine { get; set; } = new List<CurvePoint>();
@@ -48,6 +48,7 @@ namespace Spi4000App
                 }
                 XScale = 1 / f;
             }
+            g.Data.UpdateResultsPoints();
             Results = new List<CurvePoint>();
             for (int phase = 0; phase < g.NUM_PHASES; phase++)
             {
@@ -121,7 +122,6 @@ namespace Spi4000App
         {
             CheckBox cb = (CheckBox)sender;
             model.traceSelection.IsPhase[int.Parse((string)cb.Tag)] = cb.IsChecked == true;
-            g.Data.UpdateResultsPoints();
             model.Refresh();
         }
 
@@ -129,7 +129,6 @@ namespace Spi4000App
         {
             CheckBox cb = (CheckBox)sender;
             model.traceSelection.IsAfAl[int.Parse((string)cb.Tag)] = cb.IsChecked == true;
-            g.Data.UpdateResultsPoints();
             model.Refresh();
         }
 
