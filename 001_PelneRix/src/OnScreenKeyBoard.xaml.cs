@@ -45,7 +45,10 @@ namespace PelneRix
 
         /// <summary>
         /// Opens the keyboard on the box's text and writes the result back, committing a two-way
-        /// binding on Text at once. Returns false when cancelled.
+        /// binding on Text at once. The box never took focus, so the entry then ends as a typed
+        /// one does: the box's LostFocus is raised for the handlers that store it. The text is
+        /// set as a current value, so a one-way binding on Text stays. Returns false when
+        /// cancelled.
         /// </summary>
         internal static bool Edit(TextBox box)
         {
@@ -53,8 +56,9 @@ namespace PelneRix
             kb.ShowDialog();
             if (kb.ResultValue == null)
                 return false;
-            box.Text = kb.ResultValue;
+            box.SetCurrentValue(TextBox.TextProperty, kb.ResultValue);
             box.GetBindingExpression(TextBox.TextProperty)?.UpdateSource();
+            box.RaiseEvent(new RoutedEventArgs(UIElement.LostFocusEvent, box));
             return true;
         }
 

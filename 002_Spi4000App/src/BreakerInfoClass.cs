@@ -333,8 +333,8 @@ namespace Spi4000App
         /// <summary>
         /// The four reset values are assigned before the Clear calls, so they are already in place
         /// when the tags are cleared. This sets AIR_FRAME, whereas Reset sets GENERIC. Only the
-        /// layout defaults are filled here; the script default needs CheckForDefaultScriptDef or
-        /// SetNameplateToDefault.
+        /// layout defaults are filled here; the script default is filled where the form script
+        /// runs (NameplateControl.RunFormScript, through CheckForDefaultScriptDef).
         /// </summary>
         public BreakerInfoClass()
         {

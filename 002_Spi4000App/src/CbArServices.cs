@@ -687,21 +687,15 @@ namespace Spi4000App
                 this[i].UpdatePassFail();
             }
         }
-        protected int m_LastNdx = -1;
         public void Refresh()
         {
-            // Renumbering is keyed on Count alone. m_LastNdx starts at -1, so the first call
-            // always renumbers, and later calls skip it unless Count has changed. Suffixes are
-            // one-based, "_1" for the first row.
-            if (this.Count != m_LastNdx)
+            // Every call renumbers, so rows made again after a clear take their suffixes even
+            // when there are as many as before. Suffixes are one-based, "_1" for the first row.
+            for (int i = 0; i < this.Count; ++i)
             {
-                m_LastNdx = this.Count;
-                for (int i = 0; i < this.Count; ++i)
-                {
-                    this[i].Renum("_" + (i + 1).ToString());
-                }
+                this[i].Renum("_" + (i + 1).ToString());
             }
-            // The row count is written on every call, whether or not renumbering ran.
+            // The row count is written on every call.
             g.Data.m_MoldedCaseNumRows = this.Count;
         }
         protected static PelneRix.TagMapRecord m_UseMvDropTag = new PelneRix.TagMapRecord("MC Millivolt Drop Flag", "McMvDropFlag", "", g.m_TagMap, true);

@@ -14,6 +14,9 @@ namespace Spi4000App
         }
         public void Refresh ()
         {
+            // As on the Molded Case screen, the rows are numbered and judged before they are shown.
+            g.Data.m_MultiMoldedCaseRecords.Refresh();
+            g.Data.m_MultiMoldedCaseRecords.UpdatePassFail();
             // Clearing ItemsSource first makes the list rebuild even when the same collection
             // instance is assigned again.
             MoldedCaseReportControl.ItemsSource = null;

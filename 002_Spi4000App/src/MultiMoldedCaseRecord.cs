@@ -538,7 +538,12 @@ namespace Spi4000App
 
         public void Renum(string Suffix)
         {
-            // Only the suffix is stored; none of the tags are renumbered here.
+            // The tags take their names from the suffix, so a new suffix marks them changed and
+            // PowerDB live update sends them under it.
+            if (this.m_Suffix != Suffix)
+            {
+                foreach (TagMapRecord t in g.m_TagMap.Where(t => t.m_Parent == this)) t.m_bDirty = true;
+            }
             this.m_Suffix = Suffix;
         }
     }  // End of MultiMoldedCaseRecord class

@@ -30,10 +30,12 @@ namespace Spi4000App {
         }
         /// <summary>
         /// Runs the form script's CustomHeaderOnChange, which sets the lists that the forms'
-        /// pickers read through GetVar (ConditionList, CleanLubeList). Where the script host is
-        /// missing, or the script fails, the lists stay as they were.
+        /// pickers read through GetVar (ConditionList, CleanLubeList). A blank script is first
+        /// given the default one. Where the script host is missing, or the script fails, the lists
+        /// stay as they were.
         /// </summary>
         private void RunFormScript () {
+            g.Data.BreakerInfo.CheckForDefaultScriptDef ();
             try {
                 dynamic script = CurveHelper.GetScriptObject ();
                 script.AddObject ("tm", new FormScriptTags (), false);

@@ -303,11 +303,13 @@ namespace Spi4000App
                     bUserPreference = PelneRix.mg.Message(s.KeepNameplateData, true);
                 }
 
-                // save the curve file and alternate tag setting across the clear....
+                // save the curve file, the three form layouts and alternate tag setting across the clear....
                 string curveFile = g.Data.BreakerInfo.CurveFile;
+                Dictionary<string, string> layouts = new[] { "Header__TableDef", "NamePlate__TableDef", "Inspection__TableDef" }.ToDictionary(n => n, n => g.m_TagMap.FindTag(n).m_sValue);
                 bool useAlternateTags = g.Settings.UseAlternateTags;
                 g.m_TagMap.ClearData(bUserPreference);
                 g.Data.BreakerInfo.CurveFile = curveFile;
+                foreach (KeyValuePair<string, string> layout in layouts) g.m_TagMap.SetStrVar(layout.Key, layout.Value);
                 g.Settings.UseAlternateTags = useAlternateTags;
 
                 // Records and nameplate data go only when the user declines to keep the nameplate.

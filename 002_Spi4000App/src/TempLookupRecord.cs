@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace Spi4000App
 {
@@ -18,8 +19,9 @@ namespace Spi4000App
         public TempLookupCollection()
         {
             // The first line is a header. Carriage returns and quotes are stripped, and rows
-            // without exactly four fields, such as a trailing blank line, are skipped. A field
-            // that fails to parse stays 0.
+            // without exactly four fields, such as a trailing blank line, are skipped. The table
+            // is written with '.' decimals, so it is read in the invariant culture. A field that
+            // fails to parse stays 0.
             string[] records = Properties.Resources.Table_100_14_2003.Split('\n');
             bool isHeader = true;
             foreach (string record in records)
@@ -33,10 +35,10 @@ namespace Spi4000App
                 if (vals.Length == 4)
                 {
                     TempLookupRecord r = new TempLookupRecord();
-                    double.TryParse(vals[0], out r.Temperature);
-                    double.TryParse(vals[1], out r.K_Oil);
-                    double.TryParse(vals[2], out r.K_Solid);
-                    double.TryParse(vals[3], out r.Mult1556);
+                    double.TryParse(vals[0], NumberStyles.Float, CultureInfo.InvariantCulture, out r.Temperature);
+                    double.TryParse(vals[1], NumberStyles.Float, CultureInfo.InvariantCulture, out r.K_Oil);
+                    double.TryParse(vals[2], NumberStyles.Float, CultureInfo.InvariantCulture, out r.K_Solid);
+                    double.TryParse(vals[3], NumberStyles.Float, CultureInfo.InvariantCulture, out r.Mult1556);
                     Add(r);
                 }
             }

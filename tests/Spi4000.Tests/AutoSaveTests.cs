@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using PelneRix;
 using Spi4000App;
 
 namespace Spi4000.Tests
@@ -14,7 +15,18 @@ namespace Spi4000.Tests
 
         public void Dispose()
         {
+            ClearMoldedCaseRows();
             Directory.Delete(m_Dir, true);
+        }
+
+        // As a clear that does not keep the nameplate does (SpiModel.ClearData): the molded case
+        // rows go, and their tags with them.
+        private static void ClearMoldedCaseRows()
+        {
+            MultiMoldedCaseCollection records = g.Data.m_MultiMoldedCaseRecords;
+            foreach (TagMapRecord t in g.m_TagMap.Where(t => records.Contains(t.m_Parent as MultiMoldedCaseRecord)).ToList())
+                g.m_TagMap.Remove(t);
+            records.Clear();
         }
 
         [Fact]
@@ -57,6 +69,32 @@ namespace Spi4000.Tests
 
             Assert.Equal(rows, g.Data.m_ManualRecords.Count);
             Assert.Equal(250, g.Data.m_ManualRecords[rows - 1].m_Current);
+        }
+
+        [Fact]
+        public void HeaderValuesAreReadBeforeTheHeaderFormIsDrawn()
+        {
+            string path = Path.Combine(m_Dir, "header.pdbXml");
+            File.WriteAllText(path, "<PowerDBXML><Field Name=\"Substation\">North</Field><Field Name=\"JobNum\">J-7</Field></PowerDBXML>");
+
+            g.ReadFile(path);
+
+            Assert.Equal("North", g.m_TagMap.FindTag("Substation").m_sValue);
+            Assert.Equal("J-7", g.m_TagMap.FindTag("JobNum").m_sValue);
+        }
+
+        [Fact]
+        public void MoldedCaseRowsReadAgainAfterAClearTakeTheFileValues()
+        {
+            string path = Path.Combine(m_Dir, "mc.pdbXml");
+            File.WriteAllText(path, "<PowerDBXML><Field Name=\"Mc__NumRows\">2</Field><Field Name=\"Mc__Id_2\">Feeder</Field></PowerDBXML>");
+            g.ReadFile(path);
+            ClearMoldedCaseRows();
+
+            g.ReadFile(path);
+
+            Assert.Equal(2, g.Data.m_MultiMoldedCaseRecords.Count);
+            Assert.Equal("Feeder", g.Data.m_MultiMoldedCaseRecords[1].m_BreakerIdentification);
         }
     }
 }

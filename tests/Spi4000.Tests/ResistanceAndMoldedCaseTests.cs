@@ -1,3 +1,4 @@
+using System.Globalization;
 using PelneRix;
 using Spi4000App;
 
@@ -11,13 +12,29 @@ namespace Spi4000.Tests
         [Fact]
         public void InsulationReadingIsCorrectedTo20CByTheTableAndItsResultReadBack()
         {
+            // On a Windows set to German ("," decimals) the table is read as the program starts.
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                g.m_TempLookup = new TempLookupCollection();
+                CorrectAndJudgeInsulation();
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        private static void CorrectAndJudgeInsulation()
+        {
             InsulationResistanceData ir = new InsulationResistanceData();
             ir.m_Record[(int)InsulationResistance.CrType.PH_FRAME].m_Phase[1].m_ReadingTag.m_sValue = "250";
 
             // 30 °C is a row of the table (K 1.58); 32.5 °C lies half way to the 35 °C row (K 2.00).
             ir.EquipementTemperature = 30;
             ir.UpdateTemperatureCorrection();
-            Assert.Equal("1.580", ir.TcfStr);
+            Assert.Equal((1.58).ToString("F3"), ir.TcfStr);
             Assert.Equal((395.0).ToString("F3"), ir.GetReading20(InsulationResistance.CrType.PH_FRAME, 1));
             Assert.Equal("", ir.GetReading20(InsulationResistance.CrType.PH_PH, 0));
 
