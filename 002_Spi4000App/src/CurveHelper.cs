@@ -136,6 +136,9 @@ namespace Spi4000App
                 bInfo.IsCurveCurrent = true;
                 bInfo.IsGroundCurveCurrent = true;
                 G.Data.BreakerInfo.CreateDerivedCurves();
+                // The sensor setter wrote the point tags from the previous curve; these are the
+                // imported ones.
+                G.Data.BreakerInfo.UpdateCurvePointsTags();
                 bInfo.IsImportedCurve = true;
             }
         }

@@ -174,12 +174,16 @@ namespace Spi4000App
 		private void OnPlayPWMPercent(object sender, RoutedEventArgs e)
 		{
 			g.ActiveElementObj.controlParms.hardwareTestMode = ControlParms.HardwareTestMode.TPWM;
+			// The range picked on this screen, as the Manual screen sets it before each pulse.
+			g.ActiveElementObj.controlParms.MeterRange = g.Settings.MeterRange;
 			g.Main.TestPulse(g.ActiveElementObj.controlParms);
 		}
 
 		private void OnPlayTapPercent(object sender, RoutedEventArgs e)
 		{
 			g.ActiveElementObj.controlParms.hardwareTestMode = ControlParms.HardwareTestMode.TTAP;
+			// The range picked on this screen, as the Manual screen sets it before each pulse.
+			g.ActiveElementObj.controlParms.MeterRange = g.Settings.MeterRange;
 			g.Main.TestPulse(g.ActiveElementObj.controlParms);
 		}
 

@@ -147,8 +147,9 @@ namespace Spi4000App
                     g.Data.BreakerInfo.CurveFile = g.RegistryReadStr(RegKey.CURVE_FILE, filePath);
                     // Short-circuit order matters. The prompt appears only when ClearData(false)
                     // returned false and live PowerDB update is on. Declining the prompt resets
-                    // the curve.
-                    if (!g.Data.ClearData(false) &&
+                    // the curve; accepting it keeps the settings read from PowerDB.
+                    bool bCleared = g.Data.ClearData(false);
+                    if (!bCleared &&
                         g.Settings?.IsLivePowerDbUpdate == true &&
                         !new OkCancelWindow(Properties.Resources.KeepPowerDBCurveSettingsPrompt, "30").IsOk)
                     {
@@ -164,7 +165,10 @@ namespace Spi4000App
                     // Model comes first and Family second, separated by one space.
                     g.Data.BreakerInfo.TripUnit = fi.m_Model + " " + fi.m_Family;
                     g.Data.BreakerInfo.CurveFile = g.RegistryReadStr(RegKey.CURVE_FILE, filePath);
-                    g.Data.ResetCurve();
+                    // After a confirmed clear the curve is reset, so the script gives its
+                    // defaults rather than the generic settings.
+                    if (bCleared)
+                        g.Data.ResetCurve();
                     CurveHelper.LoadCurve();
                     g.SetScreen(SCREENS.BREAKER_SETTINGS);
                 }
