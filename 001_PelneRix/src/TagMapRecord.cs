@@ -310,6 +310,11 @@ namespace PelneRix
             this.m_NameplateData = isNameplate;
             this.m_Description = Description;
 
+            // "Motor Speed" becomes "MotorSpeed".
+            if (defaultName == "")
+            {
+                defaultName = Description.Replace(" ", "");
+            }
             this.m_DefaultName = defaultName;
             this.m_AlternateName = alternate;
             this.m_Parent = parent;
@@ -324,17 +329,9 @@ namespace PelneRix
                 }
             }
 
-            // The record joins Map before an empty default name is derived below, so the FindTag
-            // lookup above used the empty name.
             Map.Add(this);
             if (isNameplate) this.m_WriteEmpty = false;
 
-            // "Motor Speed" becomes "MotorSpeed".
-            if (defaultName == "")
-            {
-                defaultName = Description.Replace(" ", "");
-            }
-            this.m_DefaultName = defaultName;
             if (Description == "") m_Description = defaultName;
         }
 
@@ -444,8 +441,7 @@ namespace PelneRix
             }
         }
         /// <summary>
-        /// An unparsable string gives 0. A stored double fails the unboxing cast and also gives 0,
-        /// so 3.0 reads as 0.
+        /// An unparsable string gives 0. A stored double is rounded to the nearest int.
         /// </summary>
         public int m_iValue
         {
@@ -460,7 +456,7 @@ namespace PelneRix
                         if (str != "")
                             int.TryParse((string)this._Value, out ret);
                     }
-                    else ret = (int)this._Value;
+                    else ret = Convert.ToInt32(this._Value);
                 }
                 catch
                 {
@@ -475,8 +471,7 @@ namespace PelneRix
 
         }
         /// <summary>
-        /// A stored int fails the unboxing cast to double, so int 5 reads as 0. String parsing
-        /// follows the current culture.
+        /// A stored int reads as the same number. String parsing follows the current culture.
         /// </summary>
         public double m_dValue
         {
@@ -491,7 +486,7 @@ namespace PelneRix
                         if(str != "" )
                             double.TryParse((string)this._Value, out ret);
                     }
-                    else ret = (double)this._Value;
+                    else ret = Convert.ToDouble(this._Value);
                 }
                 catch
                 {

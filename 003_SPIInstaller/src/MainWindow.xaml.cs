@@ -226,6 +226,12 @@ namespace SPI_Installer
                         {
                             this.UninstallOlderOrNewerMSI();
                         }
+                        else
+                        {
+                            //the other version stays, so nothing is installed; the drive can be chosen again.
+                            this.DriveComboBox.Visibility = this.InstallButton.Visibility = Visibility.Visible;
+                            return;
+                        }
                     }
                     Task.Run( () => { this.RunMSI(); } );
                 }

@@ -107,6 +107,17 @@ namespace Spi4000.Tests
         }
 
         [Fact]
+        public void NumbersReadBackThroughTheOtherNumberType()
+        {
+            TagMapCollection map = new TagMapCollection();
+            TagMapRecord rows = new TagMapRecord("Rows", map);
+            rows.m_iValue = 5;
+            Assert.Equal(5.0, rows.m_dValue);
+            rows.m_dValue = 3.0;
+            Assert.Equal(3, rows.m_iValue);
+        }
+
+        [Fact]
         public void ClearDataKeepsNameplateOnlyWhenAsked()
         {
             TagMapCollection map = new TagMapCollection();

@@ -138,6 +138,9 @@ namespace PelneRix.CustomFileExplorer
         {
             try
             {  
+                // Expanding the same file again after Reduce opens it anew, so the last stream is
+                // closed first.
+                PdfFile?.Close();
                 PdfFile = new FileStream(fullPath, FileMode.OpenOrCreate);
                 pdfViewer.ItemSource = PdfFile;
                 pdfViewer.Visibility = Visibility.Visible;
@@ -691,7 +694,7 @@ namespace PelneRix.CustomFileExplorer
         }
 
         // ui window - copies the selected device file to the external storage folder
-        private void MoveDeviceTabButton_Click(object sender, RoutedEventArgs e)
+        private async void MoveDeviceTabButton_Click(object sender, RoutedEventArgs e)
         {
             if (File.Exists(DeviceSelectedFileFullPath) && ExternalSelectedFolderPath != null && ExternalSelectedFolderPath.Exists)
             {
@@ -718,22 +721,25 @@ namespace PelneRix.CustomFileExplorer
                         displayMessageDlg = new YesAnNoDialogue(ParentWindow, Properties.Resources.CustomFileExplorer_PleaseNoRemove, "Ok", "", true, false);
                         displayMessageDlg.Show();
                         // The copy runs off the UI thread so a slow USB drive does not freeze the
-                        // panel; only the list refresh is sent back through the dispatcher.
-                        Task.Run(() =>
+                        // panel; the list is refreshed back on the UI thread once it is done.
+                        await Task.Run(() =>
                         {
                             // Overwrite is true because an existing target was already confirmed
                             // by the user above.
                             File.Copy(DeviceSelectedFileFullPath, newFileFullpath, true);
-                            Dispatcher.BeginInvoke((Action)(() =>
-                            {
-                                SetSourceOfExternalList(ExternalSelectedFolderPath);
-                            }));
                         });
+                        SetSourceOfExternalList(ExternalSelectedFolderPath);
                     }
 
                 }
                 catch (Exception ex)
                 {
+                    // A failed copy only closes the dialog: the drive may be gone, and listing it
+                    // would throw.
+                    if (displayMessageDlg != null)
+                    {
+                        displayMessageDlg.Close();
+                    }
                     System.Windows.MessageBox.Show(
                         string.Format(
                             "Issue copying File{0}{1}",
@@ -745,7 +751,7 @@ namespace PelneRix.CustomFileExplorer
         }
 
         // ui window - copies the selected external file into the current device folder
-        private void ExFileMoveButton_Click(object sender, RoutedEventArgs e)
+        private async void ExFileMoveButton_Click(object sender, RoutedEventArgs e)
         {
             if (File.Exists(ExternalSelectedFilePath) && CurrentTab != null && CurrentTab.Exists)
             {
@@ -771,22 +777,20 @@ namespace PelneRix.CustomFileExplorer
                         // is refreshed.
                         displayMessageDlg = new YesAnNoDialogue(ParentWindow, Properties.Resources.CustomFileExplorer_PleaseNoRemove, "Ok", "", true, false);
                         displayMessageDlg.Show();
-                        // The copy runs off the UI thread; the list refresh is marshalled back
-                        // because it touches controls.
-                        Task.Run(() =>
+                        // The copy runs off the UI thread; the list is refreshed back on the UI
+                        // thread because it touches controls.
+                        await Task.Run(() =>
                         {
                             File.Copy(ExternalSelectedFilePath, newFileFullpath, true);
-
-                            Dispatcher.BeginInvoke((Action)(() =>
-                            {
-                                SetSourceOfList(CurrentTab);
-                            }));
                         });
+                        SetSourceOfList(CurrentTab);
                     }
 
                 }
                 catch (Exception ex)
                 {
+                    // Closes the dialog and refreshes the list as a finished copy does.
+                    SetSourceOfList(CurrentTab);
                     System.Windows.MessageBox.Show(
                         string.Format(
                             "Issue copying File{0}{1}",
