@@ -83,6 +83,7 @@ namespace Spi4000App
             SaveFile(g.Data.BreakerInfo.CurveFile);
             g.RegistryWriteStr(RegKey.CURVE_FILE, g.Data.BreakerInfo.CurveFile);
             UpdateTitle();
+            bDirty = false;
         }
 
         protected void SaveFile(string fileName)
@@ -144,7 +145,10 @@ namespace Spi4000App
         private void OnNewCurve(object sender, RoutedEventArgs e)
         {
             if (CurveHelper.GetCurveFileName())
+            {
                 LoadFile();
+                UpdateTitle();
+            }
         }
     }
 }

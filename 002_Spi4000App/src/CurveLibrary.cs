@@ -230,12 +230,9 @@ namespace Spi4000App
             // The encryptor takes and returns Base64 text, so the zipped bytes are encoded before
             // the call and decoded after it.
             byte[] EncryptedPayload = Convert.FromBase64String(TripleDESImp.TripleDesEncryptBase64String(Convert.ToBase64String(ZippedPayload, 0, ZippedPayload.Length)));
-            // Eight zero bytes go in front of the encrypted data and are counted in the length
-            // field.
-            byte[] Padding = new byte[8];
-            byte[] Rtn = new byte[EncryptedPayload.Length + Padding.Length];
-            Array.Copy(Padding, Rtn, Padding.Length);
-            Array.Copy(EncryptedPayload, 0, Rtn, Padding.Length, EncryptedPayload.Length);
+            // The encryptor puts its eight IV bytes in front of the encrypted data; they are
+            // counted in the length field.
+            byte[] Rtn = EncryptedPayload;
 
             byte[] SchemaIDBytes = BitConverter.GetBytes(CurveSchema);
             byte[] tmpArrayForLength = new byte[1];
@@ -261,7 +258,7 @@ namespace Spi4000App
                 Array.Copy(LengthAsInt, 0, tmpArrayForLength, 2, LengthAsInt.Length);
             }
 
-            // Layout is the 4-byte schema id, then the length field, then the padded encrypted
+            // Layout is the 4-byte schema id, then the length field, then the IV and the encrypted
             // data. For example, 1000 bytes of Rtn give 4 + 2 + 1000 = 1006 bytes. BitConverter
             // uses machine byte order.
             ModifiedPayload = new byte[Rtn.Length + SchemaIDBytes.Length + tmpArrayForLength.Length];

@@ -87,7 +87,7 @@ namespace Spi4000App
         {
             int Sch = r.ReadInt32();
             m_DiscreteData = new List<OPdbDiscreteData>();
-            if (Sch == (int)SCHEMA_TYPES.CURRENT_PICKUP_SCHEMA)
+            if (Sch == (int)SCHEMA_TYPES.CURRENT_PICKUP_SCHEMA || Sch == (int)SCHEMA_TYPES.PICKUP_SCHEMA_0)
             {
                 m_ePickupDef = (PICKUP_DEF)r.ReadInt32();
                 if (m_ePickupDef == PICKUP_DEF.PICKUP_DEF_CONTINUOUS)
@@ -235,7 +235,7 @@ namespace Spi4000App
             for (int i = 0; i < Count; i++)
             {
                 OPdbDiscreteData dp = Data[i];
-                if (Single.IsNaN(Closest))
+                if (Single.IsNaN(Closest) || Math.Abs(dp.m_fMultiple - fPickup) < Math.Abs(Closest - fPickup))
                 {
                     Closest = dp.m_fMultiple;
                 }

@@ -433,9 +433,9 @@ namespace Spi4000App
             {
                 File.WriteAllText(path, Str);
             }
-            catch (Exception)
+            catch (Exception e)
             {
-
+                mg.Message(e.Message);
             }
         }
 

@@ -15,24 +15,27 @@ namespace Spi4000App
 
         public static string TripleDesEncrypt(String plainText)
         {
-            ICryptoTransform ct = CreateDes().CreateEncryptor();
+            TripleDES des = CreateDes();
+            ICryptoTransform ct = des.CreateEncryptor();
             Byte[] input = Encoding.UTF8.GetBytes(plainText);
 
-            return Convert.ToBase64String(ct.TransformFinalBlock(input, 0, input.Length));
+            return Convert.ToBase64String(des.IV.Concat(ct.TransformFinalBlock(input, 0, input.Length)).ToArray());
         }
 
         public static string TripleDesEncryptBase64String(String Base64Text)
         {
-            ICryptoTransform ct = CreateDes().CreateEncryptor();
+            TripleDES des = CreateDes();
+            ICryptoTransform ct = des.CreateEncryptor();
             Byte[] input = Convert.FromBase64String(Base64Text);
 
-            return Convert.ToBase64String(ct.TransformFinalBlock(input, 0, input.Length));
+            return Convert.ToBase64String(des.IV.Concat(ct.TransformFinalBlock(input, 0, input.Length)).ToArray());
         }
         public static Byte[] TripleDesEncryptBytes(Byte[] input)
         {
-            ICryptoTransform ct = CreateDes().CreateEncryptor();
+            TripleDES des = CreateDes();
+            ICryptoTransform ct = des.CreateEncryptor();
 
-            return ct.TransformFinalBlock(input, 0, input.Length);
+            return des.IV.Concat(ct.TransformFinalBlock(input, 0, input.Length)).ToArray();
         }
 
         private static void PadToMultipleOf(ref byte[] src, int pad)
@@ -67,7 +70,7 @@ namespace Spi4000App
 
             var desc = new TripleDESCryptoServiceProvider { Key = byteKey };
 
-            desc.IV = new byte[desc.BlockSize / 8];
+            desc.GenerateIV();
             desc.Padding = PaddingMode.PKCS7;
             desc.Mode = CipherMode.CBC;
 

@@ -85,6 +85,35 @@ namespace Spi4000.Tests
         }
 
         [Fact]
+        public void OriginalPickupRecordReadsWithoutAliases()
+        {
+            MemoryStream raw = new MemoryStream();
+            BinaryWriter w = new BinaryWriter(raw);
+            w.Write((int)OPdbPickupData.SCHEMA_TYPES.PICKUP_SCHEMA_0);
+            w.Write((int)OPdbPickupData.PICKUP_DEF.PICKUP_DEF_DISCRETE);
+            w.Write(1);
+            w.Write(2f);
+            w.Write(10f);
+            w.Write(-5f);
+            new OPdbPickupData { m_ePickupDef = OPdbPickupData.PICKUP_DEF.PICKUP_DEF_CONTINUOUS, m_fPickupLow = 1.5f }.SerializeSaveToDatabase(w);
+            raw.Position = 0;
+            BinaryReader r = new BinaryReader(raw);
+
+            OPdbDiscreteData old = new OPdbPickupData(r).m_DiscreteData[0];
+            Assert.Equal((2f, 10f, -5f), (old.m_fMultiple, old.m_fPctTolMax, old.m_fPctTolMin));
+            Assert.Equal(1.5f, new OPdbPickupData(r).m_fPickupLow);
+        }
+
+        [Fact]
+        public void EncryptedTextDecryptsAndEqualTextsDiffer()
+        {
+            string first = TripleDESImp.TripleDesEncrypt("Long time pickup");
+
+            Assert.Equal("Long time pickup", TripleDESImp.Encoder.GetString(TripleDESImp.TripleDesDecrypt(first)));
+            Assert.NotEqual(first, TripleDESImp.TripleDesEncrypt("Long time pickup"));
+        }
+
+        [Fact]
         public void OldUnpackedBlobReadsAndUnknownSchemaFails()
         {
             OPdbCurveData data = new OPdbCurveData();

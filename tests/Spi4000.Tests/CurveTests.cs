@@ -41,6 +41,19 @@ namespace Spi4000.Tests
         }
 
         [Fact]
+        public void PickupNotInTheListBecomesTheNearest()
+        {
+            OPdbPickupData pickups = new OPdbPickupData();
+            pickups.m_DiscreteData.Add(new OPdbDiscreteData(1, -10, 10));
+            pickups.m_DiscreteData.Add(new OPdbDiscreteData(2, -10, 10));
+            pickups.m_DiscreteData.Add(new OPdbDiscreteData(3, -10, 10));
+            float fPickup = 2.8f;
+
+            Assert.False(pickups.GetToleranceForPickup(ref fPickup, out _, out _));
+            Assert.Equal(3f, fPickup);
+        }
+
+        [Fact]
         public void LogLineFollowsItsSlopeThroughItsPoint()
         {
             LogLine line = new LogLine(-2, 1, 100);
