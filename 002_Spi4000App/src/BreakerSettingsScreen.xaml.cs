@@ -670,9 +670,9 @@ namespace Spi4000App
                 P.EnterBoxVisible = g.Data.BreakerInfo.AllowPickupEntry == true || Item.m_bAllowPickupEntry == true;
                 if (Item.m_PickupFactorList.Count > 1)
                 {
-                    // Count > 1 guarantees that index 1 exists. When the element is Off, the entry
-                    // box starts from the first list value rather than the Off text.
-                    P.m_InitialEnterBoxValue = Item.m_PickupFactor == g.OffStr ? Item.m_PickupFactorList[1] : Item.m_PickupFactor;
+                    // Off is last, so Count > 1 means a value comes before it. When the element is
+                    // Off, the entry box starts from the first list value rather than the Off text.
+                    P.m_InitialEnterBoxValue = Item.m_PickupFactor == g.OffStr ? Item.m_PickupFactorList[0] : Item.m_PickupFactor;
                 }
 
                 if (P.ShowDialog() == true)

@@ -147,7 +147,8 @@ namespace Spi4000App
         /// Returns the time on Curve at Current by straight-line interpolation between log10
         /// values. X must rise and every X, Y and Current must be positive. Example: between
         /// (1,100) and (10,1), Current 3.162 gives log X 0.5, halfway, so log Y is 1 and the time
-        /// is 10. An empty curve, or a Current beyond the last X, returns 0.
+        /// is 10. At the first X the time is the first point's. An empty curve, or a Current below
+        /// the first X or beyond the last X, returns 0.
         /// </summary>
         public static double TimeFromCurrent(List<CurvePoint> Curve,double Current)
         {
@@ -159,6 +160,14 @@ namespace Spi4000App
                 {
                     if (p.X >= Current)
                     {
+                        // Below the first point the current is under the band, so there is no trip
+                        // time, and there is nothing to interpolate from.
+                        if (p == lastPoint)
+                        {
+                            if (p.X == Current)
+                                Time = p.Y;
+                            break;
+                        }
                         double logPointX = Math.Log10(Current);
                         double lastX = Math.Log10(lastPoint.X);
                         double lastY = Math.Log10(lastPoint.Y);
@@ -659,7 +668,7 @@ namespace Spi4000App
             // The whole option string is lowercased.
             str = str.ToLower();
             string[] sOptions = str.Split(',');
-            string Decimals = "2";
+            string Decimals = "";
             List<string> ValuesList = new List<string>();
             double MinValue = 0;
             double MaxValue = 0;
@@ -710,23 +719,26 @@ namespace Spi4000App
             }
             else
             {
-                // Decimals come from the fractional part of the step. 0 gives "0", under 0.1 gives
-                // "2", otherwise "1". Example: min 1, max 3, step 0.5 gives 1.0, 1.5, 2.0, 2.5,
-                // 3.0.
+                // Without a decimals option, decimals come from the fractional part of the step. 0
+                // gives "0", under 0.1 gives "2", otherwise "1". Example: min 1, max 3, step 0.5
+                // gives 1.0, 1.5, 2.0, 2.5, 3.0.
                 double Frac = StepSize - (int)StepSize;
-                if (Frac == 0)
+                if (Decimals == "")
                 {
-                    Decimals = "0";
-                }
-                else
-                {
-                    if (Frac < 0.1)
+                    if (Frac == 0)
                     {
-                        Decimals = "2";
+                        Decimals = "0";
                     }
                     else
                     {
-                        Decimals = "1";
+                        if (Frac < 0.1)
+                        {
+                            Decimals = "2";
+                        }
+                        else
+                        {
+                            Decimals = "1";
+                        }
                     }
                 }
                 // A step of 0 lists only the maximum.

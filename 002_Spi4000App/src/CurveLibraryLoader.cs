@@ -766,7 +766,7 @@ namespace Spi4000App
                     //
                     // Temporary update to curvelibrary
                     //
-                    Equation.Replace("Prefix__", "CurveLib__");
+                    Equation = Equation.Replace("Prefix__", "CurveLib__");
 
                     CalculateCurvePoints(ref Curve, Equation, (float)fStartX,(float)fEndX, (float) 1, (float)fPickup, bLinear, NumPoints);
                     // Needs a non-empty curve. A first point above 100000 is dropped.
@@ -1030,6 +1030,7 @@ namespace Spi4000App
                 float local_fSTMultiple = (float)g.ShortTimeElement.dPickupFactor;
                 if (!bd.m_STPickup.GetToleranceForPickup(ref local_fSTMultiple,out fSTTempX,out fSTTempY, true)){
                     g.ShortTimeElement.dPickupFactor = local_fSTMultiple;
+                    fSTMultiple = local_fSTMultiple;
                     bool r = bd.m_STPickup.GetToleranceForPickup(ref local_fSTMultiple, out fSTTempX, out fSTTempY, true);
                     Logger.Log("Requested short time pickup  not found! - setting to default");
                     if( !r)
@@ -1052,6 +1053,7 @@ namespace Spi4000App
                 if( !bd.m_InstPickup.GetToleranceForPickup(ref local_fInstMultiple, out fInstTempX, out fInstTempY, true))
                 {
                     g.InstElement.dPickupFactor = local_fInstMultiple;
+                    fInstMultiple = local_fInstMultiple;
                     bool r =  bd.m_InstPickup.GetToleranceForPickup(ref local_fInstMultiple, out fInstTempX, out fInstTempY, true);
                     Logger.Log("Requested inst time pickup  not found! - reset to default");
                     if( !r )

@@ -20,6 +20,9 @@ namespace Spi4000.Tests
             Assert.Equal(10, CurveHelper.TimeFromCurrent(band, Math.Sqrt(10)), 6);
             // Beyond the last point of the band there is no trip time.
             Assert.Equal(0, CurveHelper.TimeFromCurrent(band, 20));
+            // At the first point its own time, and below it, under the band, none.
+            Assert.Equal(100, CurveHelper.TimeFromCurrent(band, 1));
+            Assert.Equal(0, CurveHelper.TimeFromCurrent(band, 0.5));
         }
 
         [Fact]
@@ -32,6 +35,10 @@ namespace Spi4000.Tests
             CurveHelper.ParseParm(ELEMENTS.SHORT_TIME, "min:1.5,max:3,step:0.5,default:2", true);
             Assert.Equal(new List<string> { "1.5", "2.0", "2.5", "3.0" }, st.m_PickupFactorList);
             Assert.Equal("2", st.m_PickupFactor);
+
+            // A decimals option is kept, so quarter steps are not rounded to tenths.
+            CurveHelper.ParseParm(ELEMENTS.SHORT_TIME, "min:0.5,max:1,step:0.25,decimals:2", true);
+            Assert.Equal(new List<string> { "0.50", "0.75", "1.00" }, st.m_PickupFactorList);
 
             // Values form: the list as written, and a setting already made is kept.
             st.m_PickupFactor = "4";
