@@ -213,7 +213,7 @@ namespace Spi4000App
 			if (!BuildCaseSetFromFile())
 				return;
 
-			g.hardwareViewModel.bTestRunning = true;
+			g.hardwareViewModel.bTestRunning = CaseList.Count > 0;
 			WaitNext = true;
 			if(CaseList.Count > 0)
             {

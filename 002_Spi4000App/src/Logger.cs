@@ -3,7 +3,7 @@ using System;
 
 namespace Spi4000App
 {
-	public class Profiler
+	public class Profiler : IDisposable
 	{
 		private int m_StartTime;
 
@@ -18,7 +18,7 @@ namespace Spi4000App
 			Logger.Log("GUI: " + g.Version);
 		}
 
-		~Profiler()
+		public void Dispose()
 		{
 			Logger.Log(m_Name + ":End  ms=" + (Environment.TickCount - m_StartTime));
 		}

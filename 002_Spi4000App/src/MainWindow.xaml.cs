@@ -506,7 +506,7 @@ namespace Spi4000App
             g.spiInterface.Off();
             g.bIsRunning = false;
             UpdateRunBar();
-            GetScreen().OnTestDone();
+            GetScreen()?.OnTestDone();
             FastMainThreadRefresh();
             Refresh();
 
@@ -929,7 +929,7 @@ namespace Spi4000App
         }
         public void OnHelp()//used to bring up help screen
         {
-            GetScreen().OnHelp();
+            GetScreen()?.OnHelp();
         }
         /// <summary>
         /// Returns null if the content is not generated yet or is not a BaseScreen; the failed cast
@@ -960,7 +960,10 @@ namespace Spi4000App
         {
             BaseScreen screen = GetScreen();
             double I = GetI();
-            screen.FastRefresh(I);
+            if (screen != null)
+            {
+                screen.FastRefresh(I);
+            }
         }
         public void MainThreadRefresh()//Visual Refreshes the pages for the user when needed
         {
@@ -968,8 +971,9 @@ namespace Spi4000App
             if (g.bIsRunning)
             {
                 double I = GetI();
-                // The time bar is updated only while a run is active and the current is nonzero.
-                if (I != 0)
+                // The time bar is updated only while a run is active, the current is nonzero and a
+                // screen is shown.
+                if (I != 0 && screen != null)
                 {
                     screen.UpdateTimeBar(I, g.spiInterface.TestTime);
                 }

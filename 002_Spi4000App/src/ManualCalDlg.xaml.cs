@@ -161,10 +161,10 @@ namespace Spi4000App
         public string StandardCurrentStr { get { if ( !StandardCurrent.Equals (double.NaN)) return StandardCurrent.ToString("F1"); else return ""; } set { double.TryParse(value, out var val); StandardCurrent = val; Refresh(); } }
         /// <summary>
         /// The reference current is the meter reading times the scale. For example, 2.5 × 1000 =
-        /// 2500 A.
+        /// 2500 A. A new scale rescales an entered reading.
         /// </summary>
         public string MeterReadingStr { get { if (!MeterReading.Equals(double.NaN)) return MeterReading.ToString("F3"); else return ""; } set { double.TryParse(value, out var val); MeterReading = val; ScaleMeterCurrent(); Refresh(); } }
-        public string MeterScaleStr { get { if (!MeterScale.Equals(double.NaN)) return MeterScale.ToString("F3"); else return ""; } set { double.TryParse(value, out var val); MeterScale = val; Refresh(); } }
+        public string MeterScaleStr { get { if (!MeterScale.Equals(double.NaN)) return MeterScale.ToString("F3"); else return ""; } set { double.TryParse(value, out var val); MeterScale = val; if (!MeterReading.Equals(double.NaN)) ScaleMeterCurrent(); Refresh(); } }
 
         public string SpiSubRangeStr { get { return g.spiInterface.OutputMeterSubRange.ToString("F2"); } }
         public string ReadOnly { get { if ( ! m_bRunning) return "False"; else return "True"; } }
@@ -230,6 +230,8 @@ namespace Spi4000App
  
         private void OnFind(object sender, RoutedEventArgs e)
         {
+            // A second click before the running thread has hidden the button starts nothing.
+            if (m_ExecutionThread != null && m_ExecutionThread.IsAlive) return;
             g.spiInterface.CalMode(true);
             g.bAbort = false;
 
@@ -266,6 +268,7 @@ namespace Spi4000App
 
         private void OnPulse(object sender, RoutedEventArgs e)
         {
+            if (m_ExecutionThread != null && m_ExecutionThread.IsAlive) return;
             controlParms.MeterRange = MeterRange;
 
             if (m_ExecutionThread != null)
@@ -386,12 +389,13 @@ namespace Spi4000App
                     g.Sleep(500);
 
                 }
+                SubRangeFound = true;
             }
-            catch
+            catch (Exception e)
             {
+                Logger.Log("Find", e);
             }
 
-            SubRangeFound = true;
             m_bRunning = false;
             BackgroundRefresh();
         }
@@ -409,13 +413,14 @@ namespace Spi4000App
             {
                 g.spiInterface.CalMode (true);
                 Pulse();
+                ReadingDone = true;
             }
-            catch
+            catch (Exception e)
             {
+                Logger.Log("Pulse", e);
             }
 
             m_bRunning = false;
-            ReadingDone = true;
 
           BackgroundRefresh();
         }

@@ -332,9 +332,9 @@ namespace Spi4000App
         //---------------------------------------------------------
         private void OnPlayPercent(object sender, System.Windows.RoutedEventArgs e)
         {
-            g.spiInterface.ClearData();
             if (g.bIsRunning)
                 return;
+            g.spiInterface.ClearData();
 
             // Play always clears the advanced flag and timing pulse cycles before any output.
             g.ActiveElementObj.controlParms.m_IsAdvanced = false;

@@ -30,11 +30,15 @@ namespace Spi4000App
             FrameworkElement parent = VisualTreeHelper.GetParent(this) as FrameworkElement;
             if(parent != null)
             {
-                parent.SizeChanged += (object parentSender, SizeChangedEventArgs parentArgs) =>
-                {
-                    Refresh();
-                };
+                // Removed first, so a control loaded again keeps one handler.
+                parent.SizeChanged -= OnParentSizeChanged;
+                parent.SizeChanged += OnParentSizeChanged;
             }
+            Refresh();
+        }
+
+        private void OnParentSizeChanged(object parentSender, SizeChangedEventArgs parentArgs)
+        {
             Refresh();
         }
 

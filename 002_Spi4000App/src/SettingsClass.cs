@@ -203,8 +203,7 @@ namespace Spi4000App
         {
             get
             {
-                double dFreq = 0;
-                double.TryParse(LineFreq, out dFreq);
+                double dFreq = g.spiInterface.LineFreq;
                 return dFreq;
             }
         }

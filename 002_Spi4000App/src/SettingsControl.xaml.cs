@@ -316,7 +316,11 @@ namespace Spi4000App
                 System.Diagnostics.Process process = new System.Diagnostics.Process();
                 process.StartInfo.FileName = newExeFile;
 
-                process.Start();
+                // A failed write-out has been logged; a missing file is not started.
+                if (File.Exists(newExeFile))
+                {
+                    process.Start();
+                }
             }
         }
 

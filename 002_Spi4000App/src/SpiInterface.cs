@@ -1,5 +1,6 @@
 using PelneRix;
 using System;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -108,8 +109,8 @@ namespace Spi4000App
             string[] GG = StrRes.Split(new char[] { ':' });
             if (GG.Length == 2)
             {
-                Double.TryParse(GG[0], out fGain);
-                Double.TryParse(GG[1], out fOffset);
+                Double.TryParse(GG[0], NumberStyles.Float, CultureInfo.InvariantCulture, out fGain);
+                Double.TryParse(GG[1], NumberStyles.Float, CultureInfo.InvariantCulture, out fOffset);
             }
             calGain = fGain;
             calOffset = fOffset;
@@ -120,7 +121,7 @@ namespace Spi4000App
             // Gain goes before offset on the wire, the reverse of the parameter order.
             Write("SETCAL," + CalChan.ToString() + ", " + (((int)Range) + 1).ToString() +
                 ", " + subRange.ToString() +
-                "," + calGain.ToString() + "," + calOffset.ToString() + "; ");
+                "," + calGain.ToString(CultureInfo.InvariantCulture) + "," + calOffset.ToString(CultureInfo.InvariantCulture) + "; ");
         }
 
         /// <summary>
@@ -347,12 +348,12 @@ namespace Spi4000App
         public void DoTiming(bool bUseDflOnTiming)
         {
             string Cmd = "Timing,";
-            Cmd += controlParms.fMaxTimeSeconds.ToString("F1");
+            Cmd += controlParms.fMaxTimeSeconds.ToString("F1", CultureInfo.InvariantCulture);
             Cmd += "," + ((int)fLastTap).ToString();
-            Cmd += "," + (fLastTap - (int)fLastTap).ToString("0.0000");
+            Cmd += "," + (fLastTap - (int)fLastTap).ToString("0.0000", CultureInfo.InvariantCulture);
             if (bUseDflOnTiming)
             {
-                Cmd += ",EnableDfl," + controlParms.fRequestedCurrent.ToString("F1");
+                Cmd += ",EnableDfl," + controlParms.fRequestedCurrent.ToString("F1", CultureInfo.InvariantCulture);
             }
             Cmd += ";";
             Write(Cmd);
@@ -365,10 +366,10 @@ namespace Spi4000App
         public void SetOperationParams(ControlParms parms)
         {
             string setup = "ProK,";
-            setup = setup + controlParms.fFindiConvCoeff.ToString("N1") + ";";
+            setup = setup + controlParms.fFindiConvCoeff.ToString("N1", CultureInfo.InvariantCulture) + ";";
 
             // old SPI interface was ;MAXI,xxx	 expected.
-            setup = setup + "MAXI," + controlParms.fMaxCurrent.ToString() + ";";
+            setup = setup + "MAXI," + controlParms.fMaxCurrent.ToString(CultureInfo.InvariantCulture) + ";";
 
             Write(setup);
 
@@ -418,13 +419,13 @@ namespace Spi4000App
 
             // initiate fixed time test
             string Cmd = "FindI,";
-            Cmd += controlParms.fRequestedCurrent.ToString("F1") + ",";       // requested current in amperes
-            Cmd += pulseMs.ToString("F1") + ",";   // pulse time in milliseconds
-            Cmd += restMs.ToString("F1") + ",";   // rest time in milliseconds
-            Cmd += controlParms.fConvergencePercent.ToString("F3") + ",";    // Current percentage for convergence...
+            Cmd += controlParms.fRequestedCurrent.ToString("F1", CultureInfo.InvariantCulture) + ",";       // requested current in amperes
+            Cmd += pulseMs.ToString("F1", CultureInfo.InvariantCulture) + ",";   // pulse time in milliseconds
+            Cmd += restMs.ToString("F1", CultureInfo.InvariantCulture) + ",";   // rest time in milliseconds
+            Cmd += controlParms.fConvergencePercent.ToString("F3", CultureInfo.InvariantCulture) + ",";    // Current percentage for convergence...
             Cmd += nTaps.ToString() + ",";      // tap position
 
-            Cmd += fTimingPhase.ToString("F3") + ";";  // phase angle starting point in number of tap increments
+            Cmd += fTimingPhase.ToString("F3", CultureInfo.InvariantCulture) + ";";  // phase angle starting point in number of tap increments
 
             Write(Cmd);
 
@@ -443,11 +444,11 @@ namespace Spi4000App
             double restMs = CyToMs(RestCycles);
 
             string Cmd = "Pickup,"
-                + controlParms.fPercentIncrement.ToString() + ","   // percent increment
-                + restMs.ToString("F1") + ","                           // rest time in milliseconds
-                + pulseMs.ToString("F1") + ","                           // pulse time in milliseconds
+                + controlParms.fPercentIncrement.ToString(CultureInfo.InvariantCulture) + ","   // percent increment
+                + restMs.ToString("F1", CultureInfo.InvariantCulture) + ","                           // rest time in milliseconds
+                + pulseMs.ToString("F1", CultureInfo.InvariantCulture) + ","                           // pulse time in milliseconds
                                                                          // Max Current for this element...
-                + controlParms.fMaxCurrent.ToString() + ";";
+                + controlParms.fMaxCurrent.ToString(CultureInfo.InvariantCulture) + ";";
             Write(Cmd);
             LatchMeasuredAC = 0;
         }
@@ -469,7 +470,7 @@ namespace Spi4000App
                         k *= -1.0;
                     }
 
-                    string Cmd = "Bump," + k.ToString("F2") + ";";
+                    string Cmd = "Bump," + k.ToString("F2", CultureInfo.InvariantCulture) + ";";
 
                     Write(Cmd);
 
@@ -565,25 +566,25 @@ namespace Spi4000App
             // convert pulse cycles to milliseconds
             pulseMs = CyToMs(controlParms.fPulseCycles);
 
-            string Cmd = "MAXI," + controlParms.fMaxCurrent.ToString() + ";";
+            string Cmd = "MAXI," + controlParms.fMaxCurrent.ToString(CultureInfo.InvariantCulture) + ";";
 
             switch (controlParms.hardwareTestMode)
             {
                 case ControlParms.HardwareTestMode.TPWM:
                     Cmd += "TPWM,";
-                    Cmd += pulseMs.ToString("F1") + ",";
-                    Cmd += fTimingPhase.ToString("F4") + ";";
+                    Cmd += pulseMs.ToString("F1", CultureInfo.InvariantCulture) + ",";
+                    Cmd += fTimingPhase.ToString("F4", CultureInfo.InvariantCulture) + ";";
                     break;
                 case ControlParms.HardwareTestMode.TTAP:
                     Cmd += "TTAP,";
-                    Cmd += pulseMs.ToString("F1") + ",";
+                    Cmd += pulseMs.ToString("F1", CultureInfo.InvariantCulture) + ",";
                     Cmd += nTaps.ToString() + ";";
                     break;
                 case ControlParms.HardwareTestMode.TPULSE:
                     Cmd += "TPULSE,";
-                    Cmd += pulseMs.ToString("F1") + ",";
+                    Cmd += pulseMs.ToString("F1", CultureInfo.InvariantCulture) + ",";
                     Cmd += nTaps.ToString() + ",";
-                    Cmd += fTimingPhase.ToString("F4") + ";";
+                    Cmd += fTimingPhase.ToString("F4", CultureInfo.InvariantCulture) + ";";
                     break;
             }
 
@@ -618,10 +619,10 @@ namespace Spi4000App
                 pulseMs = CyToMs(controlParms.fTimingPulseCycles);
             }
 
-            string Cmd = "MAXI," + controlParms.fMaxCurrent.ToString() + ";Pulse,";
-            Cmd += pulseMs.ToString("F1") + ",";
+            string Cmd = "MAXI," + controlParms.fMaxCurrent.ToString(CultureInfo.InvariantCulture) + ";Pulse,";
+            Cmd += pulseMs.ToString("F1", CultureInfo.InvariantCulture) + ",";
             Cmd += nTaps.ToString() + ",";
-            Cmd += fTimingPhase.ToString("F4") + ";";
+            Cmd += fTimingPhase.ToString("F4", CultureInfo.InvariantCulture) + ";";
 
             Write(Cmd);
             LatchMeasuredAC = 0;
@@ -646,7 +647,7 @@ namespace Spi4000App
 
         public bool Open(int Port = -1)
         {
-            Profiler profiler = new Profiler("Open ethernet");
+            using Profiler profiler = new Profiler("Open ethernet");
             // -1 means the configured port, 8000.
             if (Port == -1)
             {
@@ -763,7 +764,7 @@ namespace Spi4000App
         {
             string StrFloat = "";
             Half(str, out str1, out StrFloat);
-            double.TryParse(StrFloat, out f);
+            double.TryParse(StrFloat, NumberStyles.Float, CultureInfo.InvariantCulture, out f);
         }
 
         protected void Half(string str, out string str1, out int i)
@@ -786,7 +787,7 @@ namespace Spi4000App
             {
                 for (int i = 0; i < g.NUM_TEMP_SENSORS; ++i)
                 {
-                    double.TryParse(A[i + 1], out fTemperature[i]);
+                    double.TryParse(A[i + 1], NumberStyles.Float, CultureInfo.InvariantCulture, out fTemperature[i]);
                     double fTemp = fTemperature[i];
                     if (fTemp > maxTemperature)
                     {
@@ -939,7 +940,7 @@ namespace Spi4000App
                     Half(SS[i++], out Row, out fTap);
                     // This field is a bare number with no label; 14.4 means tap 14 plus 0.4 of a
                     // tap.
-                    Double.TryParse(SS[i++], out fLastTap);
+                    Double.TryParse(SS[i++], NumberStyles.Float, CultureInfo.InvariantCulture, out fLastTap);
                     ParseTemperature(SS[i++]);
                     Half(SS[i++], out Row, out ErrorCode);
 
@@ -953,13 +954,13 @@ namespace Spi4000App
                         if (Stra.Length == 3)
                         {
                             Int32.TryParse(Stra[1], out tempRange);
-                            Double.TryParse(Stra[2], out OutputMeterSubRange);
+                            Double.TryParse(Stra[2], NumberStyles.Float, CultureInfo.InvariantCulture, out OutputMeterSubRange);
                         }
                     }
 
                     // zero thresholds
-                    Double.TryParse(SS[i++], out HighZeroThreshold);
-                    Double.TryParse(SS[i++], out LowZeroThreshold);
+                    Double.TryParse(SS[i++], NumberStyles.Float, CultureInfo.InvariantCulture, out HighZeroThreshold);
+                    Double.TryParse(SS[i++], NumberStyles.Float, CultureInfo.InvariantCulture, out LowZeroThreshold);
                     {
                         // MEG-399
                         if (MeasuredCurrent > LatchMeasuredAC)
@@ -1081,7 +1082,7 @@ namespace Spi4000App
             Logger.Log("Abort!");
             g.bAbort = true;
             g.spiInterface.bBreakerTrip = false;
-            g.spiInterface.bBreakerTrip = false;
+            g.spiInterface.bSimBreakerTrip = false;
             Write("su;");
         }
 

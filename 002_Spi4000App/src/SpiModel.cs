@@ -140,10 +140,10 @@ namespace Spi4000App
 
         /// <summary>
         /// Appends without clearing, so callers clear the lists first. Only timing records with a
-        /// nonzero value for a selected phase and AF/AL trace add a point, at (current, value).
-        /// Failed points are red.
+        /// nonzero value for a selected phase and AF/AL trace add a point, at (current, value);
+        /// OnlyPhase, when given, limits this to that phase. Failed points are red.
         /// </summary>
-        protected void UpdateElementPoints(TestElement te)
+        protected void UpdateElementPoints(TestElement te, int OnlyPhase = -1)
         {
             double y;
             int groundNdx = te.IsGround() ? 1 : 0;
@@ -151,7 +151,7 @@ namespace Spi4000App
             {
                 for (int phase = 0; phase < g.NUM_PHASES; ++phase)
                 {
-                    if (traceSelection.IsPhase[phase])
+                    if (traceSelection.IsPhase[phase] && (OnlyPhase == -1 || phase == OnlyPhase))
                     {   // time-current
                         for (int tstmode = 0; tstmode < 2; ++tstmode)
                         {
@@ -194,7 +194,7 @@ namespace Spi4000App
                 ResultPlotPoints[g, phase] = new List<CurvePoint>();
             }
             ResultPlotPoints[g, phase].Clear();
-            UpdateElementPoints(Element);
+            UpdateElementPoints(Element, phase);
 
         }
 

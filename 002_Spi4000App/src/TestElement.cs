@@ -474,14 +474,18 @@ namespace Spi4000App
         }
 
         /// <summary>
-        /// Ground uses GndI2tOptions; every other element type, long time included, uses I2tOptions
-        /// here.
+        /// Ground uses GndI2tOptions, long time LtInTOptions and every other element type
+        /// I2tOptions.
         /// </summary>
         protected string I2tOptions()
         {
             if (IsGround())
             {
                 return g.Data.BreakerInfo.GndI2tOptions;
+            }
+            else if (IsLongTime())
+            {
+                return g.Data.BreakerInfo.LtInTOptions;
             }
 
             return g.Data.BreakerInfo.I2tOptions;
@@ -683,16 +687,17 @@ namespace Spi4000App
         {
             get
             {
-                // BaseI is read once for the tag and once for the result. Example: factor 1.5 in
+                // BaseI is read once, for the tag and the result alike. Example: factor 1.5 in
                 // X_SENSOR_FRAME with a sensor value of 800 gives 1200. In AMPS mode the factor is
                 // the current itself.
                 double dFactor = mg.DoubleTryParse(m_PickupFactor);
+                double dPickup = dFactor * BaseI;
 
                 // Reading PickupCurrent also writes the result into the pickup report tag, so that
                 // tag only updates when something reads this property.
-                m_PickupTag.m_dValue = dFactor * BaseI;
+                m_PickupTag.m_dValue = dPickup;
 
-                return dFactor * BaseI;
+                return dPickup;
             }
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.Net;
 using Spi4000App;
 using Spi4000Sim;
@@ -78,6 +79,26 @@ namespace Spi4000.Tests
             Assert.Equal(SpiInterface.STATE.DONE, m_Spi.State);
             Assert.True(g.OkToContinue());
             Assert.InRange(m_Spi.CurrentBasedOnTime, 1980, 2020);
+        }
+
+        [Fact]
+        public void FindIConvergesUnderACommaDecimalLocale()
+        {
+            // Commands and replies keep the instrument's decimal point whatever the user's locale.
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                ControlParms parms = new ControlParms { fRequestedCurrent = 2000, fPercentOutput = 2, fConvergencePercent = 1, fMaxCurrent = 10000 };
+                Run(ActiveTestMode.FINDI, parms, m_Spi.FindI);
+
+                Assert.Equal(SpiInterface.STATE.DONE, m_Spi.State);
+                Assert.InRange(m_Spi.CurrentBasedOnTime, 1980, 2020);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]

@@ -58,6 +58,12 @@ namespace Spi4000.Tests
         }
 
         [Fact]
+        public void LineFrequency_ReadsAsTheInstrumentsValue()
+        {
+            Assert.Equal(g.spiInterface.LineFreq, g.Settings.dLineFreq);
+        }
+
+        [Fact]
         public void UnitList_ConvertsIntoItsBaseUnit()
         {
             UnitListClass cycles = new UnitListClass(g.CycleBasedUnits + "|8:3000");
