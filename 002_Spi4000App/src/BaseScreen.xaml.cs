@@ -93,8 +93,9 @@ namespace Spi4000App
             TextBlock obj = null;
             try
             {
-                // A null Tag makes ToString throw; the catch returns null, the same as no match.
-                obj = GetChildObjects<TextBlock>(this, "textBlock_0").Find((TextBlock X) => X.Tag.ToString() == sPropertyName);
+                // Only the TextBlocks tagged with the property name are collected; the first is
+                // returned, and none gives null.
+                obj = GetChildObjects<TextBlock>(this, sPropertyName).Find((TextBlock X) => X.Tag.ToString() == sPropertyName);
 
             }
             catch { }
@@ -123,9 +124,8 @@ namespace Spi4000App
                 //Register Text Block only IF ITS TAG MATCHES THE SEARCH KEY
                 if (TagKey != "" && child.GetType() == typeof(TextBlock))
                 {
-                    // With a TagKey, TextBlocks with a different tag are skipped. A TextBlock with
-                    // a null Tag throws here.
-                    if ((child as TextBlock).Tag.ToString() != TagKey)
+                    // With a TagKey, TextBlocks with a different tag or none are skipped.
+                    if ((child as TextBlock).Tag == null || (child as TextBlock).Tag.ToString() != TagKey)
                     {
                         continue;
                     }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using Microsoft.Win32;
 
 namespace Spi4000App
@@ -15,7 +16,9 @@ namespace Spi4000App
         {
             InitializeComponent();
             csvData = new List<List<string>>();
-            LoadCsvData("C:\\temp\\test.csv");
+            // The sample file is shown only where it exists; otherwise the grid starts empty.
+            if (File.Exists("C:\\temp\\test.csv"))
+                LoadCsvData("C:\\temp\\test.csv");
         }
 
         private void OpenFile_Click(object sender, RoutedEventArgs e)
@@ -80,7 +83,16 @@ namespace Spi4000App
                 }
             }
 
+            // Each row is a list of fields, so each column shows the field at its index.
+            csvDataGrid.AutoGenerateColumns = false;
+            csvDataGrid.Columns.Clear();
+            for (int i = 0; csvData.Exists(row => row.Count > i); i++)
+            {
+                csvDataGrid.Columns.Add(new DataGridTextColumn { Header = (i + 1).ToString(), Binding = new Binding("[" + i + "]") });
+            }
             csvDataGrid.ItemsSource = csvData;
+            // The list is the same one after a second open, so the grid is told to read it again.
+            csvDataGrid.Items.Refresh();
         }
 
         private void SaveCsvData(string filePath)

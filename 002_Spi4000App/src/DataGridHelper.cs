@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;   // For getting DataBind information
+using System.Windows.Input;
 
 namespace Spi4000App
 {
@@ -24,9 +25,9 @@ namespace Spi4000App
                 {
                     rowData.Add(cell.Content.ToString());
                 }
-
-                e.ClipboardRowContent.Clear();
             };
+            // The grid's own copy puts the selected cells on the clipboard, as text and as CSV.
+            ApplicationCommands.Copy.Execute(null, dataGrid);
         }
 
         public static void PasteData(DataGrid dataGrid, List<List<string>> data)
@@ -35,7 +36,7 @@ namespace Spi4000App
             if (clipboardData != null && clipboardData.GetDataPresent(DataFormats.CommaSeparatedValue))
             {
                 var csvData = (string)clipboardData.GetData(DataFormats.CommaSeparatedValue);
-                var rows = csvData.Split('\n');
+                var rows = csvData.Split(new[] { "\r\n", "\n" }, StringSplitOptions.None);
 
                 foreach (var row in rows)
                 {
@@ -67,17 +68,19 @@ namespace Spi4000App
 
         private static void DeleteSelectedCells(DataGrid dataGrid)
         {
-            var selectedCells = dataGrid.SelectedItems;
+            var selectedCells = dataGrid.SelectedCells;
             foreach (object selectedItem in selectedCells)
             {
                 if (selectedItem is DataGridCellInfo)
                 {
                     var cellInfo = (DataGridCellInfo)selectedItem;
                     var colInfo = cellInfo.Column;
-                    var rowInfo = dataGrid.ItemContainerGenerator.ItemFromContainer(dataGrid.ItemContainerGenerator.ContainerFromItem(cellInfo.Item)) as List<string>;
-                    if (rowInfo != null && colInfo  != null)
+                    // A row scrolled out of view has no container, so the row is taken from the cell.
+                    var rowInfo = cellInfo.Item as List<string>;
+                    // The cell is emptied in place, so the fields after it keep their columns.
+                    if (rowInfo != null && colInfo  != null && colInfo.DisplayIndex < rowInfo.Count)
                     {
-                        rowInfo.RemoveAt(colInfo.DisplayIndex);
+                        rowInfo[colInfo.DisplayIndex] = "";
                     }
                 }
             }

@@ -191,8 +191,10 @@ namespace Spi4000App
 
                 Application.Current.Shutdown();
             }
-            catch
+            catch (Exception ex)
             {
+                // The window stays open, so the user can try again.
+                System.Windows.MessageBox.Show(ex.Message);
             };
         }
     }

@@ -127,9 +127,9 @@ namespace Spi4000App
             string sFrag = (PhaseNdx + 1).ToString();//0 based index to 1 based display
             // Trip time is in seconds with 3 decimals. Current is in amps with 1 decimal, and the
             // "A" unit makes IsPickup true for it.
-            this.m_TripTime = new PlayValueVar("Phase " + sFrag + "Trip Time", @"Mc__TripTime_" + sFrag, "s", 3, tmParent);
+            this.m_TripTime = new PlayValueVar("Phase " + sFrag + " Trip Time", @"Mc__TripTime_" + sFrag, "s", 3, tmParent);
 
-            this.m_InstAmps = new PlayValueVar("Phase " + sFrag + "Inst Current", @"Mc__InstAmps_" + sFrag, "A", 1, tmParent);
+            this.m_InstAmps = new PlayValueVar("Phase " + sFrag + " Inst Current", @"Mc__InstAmps_" + sFrag, "A", 1, tmParent);
 
             this.m_VoltageOrResistanceTag = new TagMapRecord("Molded Case Voltage Or Resistance", @"Mc__VoltageOrResistance_" + sFrag, "", g.m_TagMap, false, tmParent);
             this.m_IR_PH_PHTag = new TagMapRecord("Molded Case Phase to Phase IR", @"Mc__IR_PH_PH_" + sFrag, "", g.m_TagMap, false, tmParent);

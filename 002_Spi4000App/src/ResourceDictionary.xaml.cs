@@ -42,7 +42,8 @@ namespace Spi4000App
 				if (sender is TextBox && aNumpad.ResultValue != "discard")
 				{
 					double dResult = aNumpad.GetResultAsDouble();
-					if (sendingnItem.Tag == "")
+					// A box with no keypad options (no Tag or an empty one) takes the bare number.
+					if (sendingnItem.Tag == null || sendingnItem.Tag.ToString() == "")
 					{
 						sendingnItem.Text = mg.StripToNum(aNumpad.ResultValue);
 					}

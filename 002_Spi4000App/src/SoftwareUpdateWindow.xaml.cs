@@ -63,7 +63,8 @@ namespace Spi4000App
 				DriveInfo[] drives = DriveInfo.GetDrives();
 				foreach (DriveInfo driveInfo in drives)
 				{
-					if (driveInfo.DriveType != DriveType.Removable)
+					// A removable drive with no medium in it (an empty card reader slot) is passed over.
+					if (driveInfo.DriveType != DriveType.Removable || !driveInfo.IsReady)
 					{
 						continue;
 					}

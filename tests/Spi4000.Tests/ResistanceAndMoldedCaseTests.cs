@@ -61,6 +61,26 @@ namespace Spi4000.Tests
         }
 
         [Fact]
+        public void InsulationUnitAndCommentsComeBackFromTheirOwnPowerDbFields()
+        {
+            InsulationResistanceData ir = new InsulationResistanceData();
+            TagMapCollection map = new TagMapCollection { ir.m_IrUnitTag, ir.m_CommentsTag };
+            ir.m_IrUnit = "G";
+            ir.m_Comments = "Dry";
+
+            // The form keeps one value a field, the last one sent to it.
+            Dictionary<string, string> form = new Dictionary<string, string>();
+            foreach (KeyValuePair<string, string> field in PdbFormTagEditor.TagsToSend(map, false))
+                form[field.Key] = field.Value;
+
+            ir.m_IrUnit = "M";
+            ir.m_Comments = "";
+            PdbFormTagEditor.TakeValues(map, false, name => form.TryGetValue(name, out string value) ? value : null);
+            Assert.Equal("G", ir.m_IrUnit);
+            Assert.Equal("Dry", ir.m_Comments);
+        }
+
+        [Fact]
         public void ContactResistanceResultIsReadBackAndClearDataEmptiesIt()
         {
             ContactResistanceData cr = new ContactResistanceData();
