@@ -639,12 +639,13 @@ namespace Spi4000App
                     case PICKUP_MODE.X_LTPU:
                         // For the long-time element, a multiple of long-time pickup would refer to
                         // itself. So this read shows a message, switches the mode to sensor/frame
-                        // and returns 0. Reading BaseI can therefore change m_ePickupMode.
+                        // and returns the sensor value, as the reads after it do. Reading BaseI can
+                        // therefore change m_ePickupMode.
                         if (IsLongTime())
                         {
                             mg.Message(Resources.LongTimeMultOfItsSelf, false);
                             m_ePickupMode = PICKUP_MODE.X_SENSOR_FRAME;
-                            baseI = 0;
+                            baseI = dSensor;
                         }
                         else
                         {
