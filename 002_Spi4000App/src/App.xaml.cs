@@ -13,10 +13,7 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using PelneRix;
 using PelneRix.ManagerOfUSB;
-using PelneRix.Resources;
 using PelneRix.WebServer;
-using Spi4000App.Other;
-using Spi4000App.UI.Curves;
 using Syncfusion.Licensing;
 
 namespace Spi4000App

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using PelneRix.IconSpace;
 using PelneRix.ManagerOfUSB;
 using PelneRix.WebServer;
 using PelneRix.CustomMessageDialog;

@@ -1,0 +1,12 @@
+namespace PelneRix.CustomMessageDialog.ButtonClickStates
+{
+    /// <summary>
+    /// Which button closed a message dialog.
+    /// </summary>
+    public enum ButtonClickState
+    {
+        None,
+        Yes,
+        No
+    }
+}
