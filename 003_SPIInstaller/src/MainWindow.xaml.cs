@@ -108,23 +108,23 @@ namespace SPI_Installer
                     ZipFile.ExtractToDirectory( this.MoveEmbeddedFile( tempPath, ".Embedded_ProgramData.CurveFolder.", "CurvesToInstall.zip" ), tempPath );
 
                     var AllFiles = Directory.GetFiles( tempPath, "*.*", SearchOption.AllDirectories );
-                    foreach ( var File in AllFiles )
+                    foreach ( var file in AllFiles )
                     {
-                        if ( !File.EndsWith( "CurvesToInstall.zip" ) )
+                        if ( !file.EndsWith( "CurvesToInstall.zip" ) )
                         {
-                            var unzipFile = new FileInfo( File );
+                            var unzipFile = new FileInfo( file );
                             var newFileName = Path.Combine( oldCurveFolder, unzipFile.Name );
                             if ( unzipFile.Exists )
                             {
                                 try
                                 {
-                                    if ( System.IO.File.Exists( newFileName ) ) { System.IO.File.Delete( newFileName ); }
+                                    if ( File.Exists( newFileName ) ) { File.Delete( newFileName ); }
                                 }
                                 catch ( Exception ) { }
-                                using ( var sw = System.IO.File.Create( newFileName ) )
+                                using ( var target = File.Create( newFileName ) )
                                 {
-                                    using ( var wsw = System.IO.File.OpenRead( unzipFile.FullName ) ) { wsw.CopyTo( sw ); }
-                                    sw.Flush( true );
+                                    using ( var source = File.OpenRead( unzipFile.FullName ) ) { source.CopyTo( target ); }
+                                    target.Flush( true );
                                 }
                             }
                         }
@@ -154,17 +154,16 @@ namespace SPI_Installer
             var tempPath = this.LocalCreateDirectory( folderPath );
             try
             {
-                var thisExe = System.Reflection.Assembly.GetExecutingAssembly();
-                var file = thisExe.GetManifestResourceNames();
-                foreach ( var resource in file )
+                var thisExe = Assembly.GetExecutingAssembly();
+                foreach ( var resource in thisExe.GetManifestResourceNames() )
                 {
                     if ( resource.Contains( folderItIsIn ) && resource.EndsWith( searchEndsWithString ) )
                     {
                         tempPath = Path.Combine( tempPath, resource );
-                        using ( var sw = System.IO.File.Create( tempPath ) )
+                        using ( var target = File.Create( tempPath ) )
                         {
-                            using ( var wsw = thisExe.GetManifestResourceStream( resource ) ) { wsw.CopyTo( sw ); }
-                            sw.Flush( true );
+                            using ( var source = thisExe.GetManifestResourceStream( resource ) ) { source.CopyTo( target ); }
+                            target.Flush( true );
                             break;
                         }
                     }
@@ -286,7 +285,7 @@ namespace SPI_Installer
                                     var newDirectory = localPath.DirectoryName.Replace( originalRootPath, applicationRoot );
                                     fileName = Path.Combine( this.CreateApplicationDirectory( newDirectory ), localPath.Name );
                                 }
-                                using ( var sw = localPath.OpenRead() ) { using ( var wsw = File.Create( fileName ) ) { sw.CopyTo( wsw ); wsw.Flush( true ); } }
+                                using ( var source = localPath.OpenRead() ) { using ( var target = File.Create( fileName ) ) { source.CopyTo( target ); target.Flush( true ); } }
                                 this.UpdateMessage( "Writing Files", true );
                             }
                         }
@@ -367,7 +366,6 @@ namespace SPI_Installer
                 var process = new Process { StartInfo = startInfo };
                 process.Start();
                 process.WaitForExit();
-                var result = process.ExitCode;
             }
         }
 
