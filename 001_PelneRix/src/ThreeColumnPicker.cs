@@ -78,7 +78,6 @@ namespace PelneRix
         /// </summary>
         private void SearchBox_PreviewKeyDown(object sender, KeyEventArgs e)
         {
-            Key key = e.Key;
             KeyConverter converter = new KeyConverter();
             string str = converter.ConvertToString(e.Key)!;
 
