@@ -103,7 +103,7 @@ namespace PelneRix.CustomFileExplorer
             {
                 // FindResource throws if no "TabLooking" style can be found from this control.
                 Style style = (Style)FindResource("TabLooking");
-                object toReturn = null;
+                object firstTab = null;
                 // for each available folder / directory
                 for (int i = 0; i < folderInformation.Count; i++)
                 {
@@ -124,11 +124,11 @@ namespace PelneRix.CustomFileExplorer
 
                     if (i == 0)
                     {
-                        toReturn = button;
+                        firstTab = button;
                     }
                 }
                 // Selects the first tab as if it had been clicked, so a list is shown on open.
-                FolderTabButton_Click(toReturn, null);
+                FolderTabButton_Click(firstTab, null);
             }
         }
 
