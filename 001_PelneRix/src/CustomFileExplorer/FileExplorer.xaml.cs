@@ -95,7 +95,7 @@ namespace PelneRix.CustomFileExplorer
             
         }
 
-        // "setter" for the Explorer's UI's file-/folder-IconSpace list
+        // "setter" for the Explorer's UI's folder tab list
         private void SetUpTabs(List<FolderInformation> folderInformation)
         {
             // if there are available folders / directories
