@@ -42,8 +42,8 @@ namespace Spi4000App
 			BaseSaveToDatabase(w);
 			// Convert.ToInt32 writes true as 1, and 1 & 0x0f reads back as true.
 			w.Write(Convert.ToInt32(m_bInstantaneous));
-			w.Write((float)m_fOpeningTime);
-			w.Write((float)m_fClearingTime);
+			w.Write(m_fOpeningTime);
+			w.Write(m_fClearingTime);
 		}
 		#region MYCODE
 

@@ -11,7 +11,7 @@ namespace Spi4000App
 {
 	public partial class PowerWheel : UserControl
 	{
-		Canvas canvasObj = new Canvas() as Canvas;
+		Canvas canvasObj = new Canvas();
 		protected List<UIElement> m_TickObjects = new List<UIElement>();
 
         private double deadSpaceDegrees = 20;
@@ -126,7 +126,7 @@ namespace Spi4000App
                         else
                         {
                             double perc = numpad.GetResultAsDouble();
-                            if (perc < (double)0 || perc > 100)
+                            if (perc < 0 || perc > 100)
                             {
                                 mg.Message(Spi4000App.Properties.Resources.PercentOutOfRange);
                                 bOk = false;
@@ -145,7 +145,7 @@ namespace Spi4000App
                         {
                             deg += 180;
                         }
-                        if (deg < (double)0)
+                        if (deg < 0)
                         {
                             deg += 360;
                         }

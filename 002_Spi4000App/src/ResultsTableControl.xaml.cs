@@ -541,7 +541,7 @@ namespace Spi4000App
             Button btn = (Button)sender;
             if (this.m_TestElement != null)
             {
-                TestElement element = (TestElement)m_TestElement;
+                TestElement element = m_TestElement;
                 // Hide is offered only for forced, empty comments, because text keeps them visible
                 // anyway.
                 if ((element.m_bForceCommentsVisible == true) && (element.Comments == ""))

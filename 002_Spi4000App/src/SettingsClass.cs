@@ -570,7 +570,7 @@ namespace Spi4000App
 
             bool bResult = true;
             Picker picker = new Picker(list, 600.0);
-            if (((Window)picker).ShowDialog() == true)
+            if (picker.ShowDialog() == true)
             {
                 if (picker.RetValStr == Resources.PdbInitAll)
                 {

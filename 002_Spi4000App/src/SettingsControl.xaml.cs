@@ -246,7 +246,7 @@ namespace Spi4000App
             Picker p = new Picker(SettingsClass.VoltageModes, 400);
             if (p.ShowDialog() == true)
             {
-                if ((string)p.RetValStr == Properties.Resources.LineVoltageMode240)
+                if (p.RetValStr == Properties.Resources.LineVoltageMode240)
                     returnValue = true; // 240V selected!
                 // The setting changes only when the instrument accepts the mode. On refusal the
                 // previous value stays and a message is shown.

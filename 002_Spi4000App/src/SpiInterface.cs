@@ -313,7 +313,7 @@ namespace Spi4000App
         /// </summary>
         public double CyToMs(double Cy)
         {
-            return ((double)Cy / (double)g.spiInterface.LineFreq) * 1000.0;
+            return (Cy / g.spiInterface.LineFreq) * 1000.0;
         }
 
         public string ErrorMsg
