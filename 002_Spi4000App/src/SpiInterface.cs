@@ -294,17 +294,17 @@ namespace Spi4000App
         /// </summary>
         public void GetQuickLog()
         {
-            string StrRes = QuerySpi("QSmpl;");
+            QuerySpi("QSmpl;");
         }
 
         public void GetWaveform()
         {
-            string StrRes = QuerySpi("QWAVE;");
+            QuerySpi("QWAVE;");
         }
 
         public void GetScrInfo()
         {
-            string StrRes = QuerySpi("SCR?;");
+            QuerySpi("SCR?;");
         }
 
         /// <summary>
@@ -331,15 +331,13 @@ namespace Spi4000App
         /// </summary>
         public void SetRange(MeterRanges Range)
         {
-            string Cmd = "RA," + ((int)Range + 1).ToString() + ";";
-            Write(Cmd);
+            Write("RA," + ((int)Range + 1).ToString() + ";");
             Thread.Sleep(100);
         }
 
         public void SetScrFiringAngle(int angle)
         {
-            string Cmd = "SCRFA," + angle.ToString() + ";";
-            Write(Cmd);
+            Write("SCRFA," + angle.ToString() + ";");
         }
 
         /// <summary>
@@ -470,9 +468,7 @@ namespace Spi4000App
                         k *= -1.0;
                     }
 
-                    string Cmd = "Bump," + k.ToString("F2", CultureInfo.InvariantCulture) + ";";
-
-                    Write(Cmd);
+                    Write("Bump," + k.ToString("F2", CultureInfo.InvariantCulture) + ";");
 
                     if (g.IsSim)
                     {
@@ -536,8 +532,7 @@ namespace Spi4000App
 
         public void SetTripMode(int tripmode)
         {
-            string cmd = "TRIPMODE," + tripmode.ToString() + ";";
-            Write(cmd);
+            Write("TRIPMODE," + tripmode.ToString() + ";");
         }
 
 
@@ -881,21 +876,19 @@ namespace Spi4000App
 
         public void SetSeriesMode(bool enable)
         {
-            string cmd = "SERMODE" + (enable ? "1" : "0") + ";";
-            Write(cmd);
+            Write("SERMODE" + (enable ? "1" : "0") + ";");
         }
 
 
         public void CalMode(bool bFlag)
         {
-            string cmd = "CALMODE," + (bFlag ? "1" : "0") + ";";
-            Write(cmd);
+            Write("CALMODE," + (bFlag ? "1" : "0") + ";");
         }
 
         public void SaveCal()
         {
             // The 2 s wait follows the reply.
-            string StrRes = QuerySpi("CALSAVE;");
+            QuerySpi("CALSAVE;");
             g.Sleep(2000);
         }
 
