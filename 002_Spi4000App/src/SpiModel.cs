@@ -187,13 +187,12 @@ namespace Spi4000App
 
         public void UpdateResultsPoint(TestElement Element, int phase)
         {
-            // This local g hides the g class for the rest of the method.
-            int g = Element.IsGround() ? 1 : 0;
-            if (ResultPlotPoints[g, phase] == null)
+            int groundNdx = Element.IsGround() ? 1 : 0;
+            if (ResultPlotPoints[groundNdx, phase] == null)
             {
-                ResultPlotPoints[g, phase] = new List<CurvePoint>();
+                ResultPlotPoints[groundNdx, phase] = new List<CurvePoint>();
             }
-            ResultPlotPoints[g, phase].Clear();
+            ResultPlotPoints[groundNdx, phase].Clear();
             UpdateElementPoints(Element, phase);
 
         }
@@ -337,18 +336,18 @@ namespace Spi4000App
         {
             // Assumes every slot is filled, as the constructor does; ValidateMultiple below
             // tolerates nulls.
-            foreach (TestElement i in TimingPuTests)
+            foreach (TestElement element in TimingPuTests)
             {
-                i.m_Band = "";
-                i.m_PickupFactor = "";
+                element.m_Band = "";
+                element.m_PickupFactor = "";
             }
         }
 
         public void ValidateMultiple()
         {
-            foreach (var described in TimingPuTests)
+            foreach (var element in TimingPuTests)
             {
-                described?.ValidateMultiple();
+                element?.ValidateMultiple();
             }
         }
     }
