@@ -94,7 +94,7 @@ namespace Spi4000App
             // 4 = ground
             // 5 = report
             // 6 = molded case
-            for (int i = 0; i < 7; ++i)
+            for (int i = 0; i < (int)ELEMENTS.NUM; ++i)
             {
                 // The seven slots are filled with null first, so the ELEMENTS values 0 to 6 can
                 // index the list directly.

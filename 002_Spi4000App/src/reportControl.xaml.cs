@@ -114,11 +114,10 @@ namespace Spi4000App
 
             DataContext = this;
             ManualTests.RecordList.ItemsSource = g.Data.m_ManualRecords;
-            // Fixed indexes: 2 is long time, 1 is short time, 3 is instantaneous and 4 is ground.
-            this.LongTime.Refresh(g.Data.TimingPuTests[2]);
-            this.ShortTime.Refresh(g.Data.TimingPuTests[1]);
-            Inst.Refresh(g.Data.TimingPuTests[3]);
-            Ground.Refresh(g.Data.TimingPuTests[4]);
+            this.LongTime.Refresh(g.Data.TimingPuTests[(int)ELEMENTS.LONG_TIME]);
+            this.ShortTime.Refresh(g.Data.TimingPuTests[(int)ELEMENTS.SHORT_TIME]);
+            Inst.Refresh(g.Data.TimingPuTests[(int)ELEMENTS.INSTANT]);
+            Ground.Refresh(g.Data.TimingPuTests[(int)ELEMENTS.GROUND_FAULT]);
             MoldedCaseReport.Refresh();
         }
 
