@@ -231,8 +231,7 @@ namespace Spi4000App
                         // pulse is sent.
                         if (g.ActiveElementObj.controlParms.fPercentOutput > 100)
                         {
-                            string sz = Spi4000App.Properties.Resources.Over100Percent;
-                            g.Message(sz);
+                            g.Message(Spi4000App.Properties.Resources.Over100Percent);
                             return;
                         }
                         if (TestObj.Max > 0)
@@ -273,8 +272,7 @@ namespace Spi4000App
                     else
                     {
                         //'Run Pickup first, then click the timing value to run the test.'
-                        string sOver = Spi4000App.Properties.Resources.RunPickupFirstMsg;
-                        g.Message(sOver);
+                        g.Message(Spi4000App.Properties.Resources.RunPickupFirstMsg);
                         return;
                     }
                 }//End If Has LongTime Curve

@@ -729,10 +729,9 @@ namespace Spi4000App
             double dTime = 0.0;
             if (g.IsGeneric())
             {
-                TestElement grndElement = g.ActiveElementObj;
                 // In generic mode, Records[1] is the first timing record of the active element.
                 // Its max plus 10% is used.
-                dTime = grndElement.Records[1].GetMinOrMax(true) * 1.1;
+                dTime = g.ActiveElementObj.Records[1].GetMinOrMax(true) * 1.1;
             }
             else
             {

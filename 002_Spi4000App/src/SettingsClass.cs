@@ -203,8 +203,7 @@ namespace Spi4000App
         {
             get
             {
-                double dFreq = g.spiInterface.LineFreq;
-                return dFreq;
+                return g.spiInterface.LineFreq;
             }
         }
         public string Temperature
