@@ -291,10 +291,6 @@ namespace Spi4000App
 		}
 		private void OnJustification_Click(object sender, MouseButtonEventArgs e)
 		{
-			List<string> List1 = new List<string>();
-			List1.Add(Properties.Resources.Left);
-			List1.Add(Properties.Resources.Center);
-			List1.Add(Properties.Resources.Right);
 			Picker Picker = new Picker(dxc.JustificationValues.TransList, 200);
 			if (Picker.ShowDialog() == true)
 			{

@@ -7,7 +7,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Threading;
 using PelneRix;
-using System.Diagnostics;
 
 namespace Spi4000App
 {
@@ -98,11 +97,7 @@ namespace Spi4000App
             {
                 g.Data.UpdateResultsPoint(g.ActiveElementObj, (int)ResultsTable.ActivePhase);
             }
-            Stopwatch sw = new Stopwatch();
-            sw.Start();
             g.AutoSave();
-            sw.Stop();
-            float fElapsed = sw.ElapsedMilliseconds;
         }
 
         public override void OnHelp()

@@ -187,7 +187,6 @@ namespace Spi4000App
     private void OnMinMax(object sender, RoutedEventArgs e)
     {
       TextBox t = (TextBox)sender;
-      MultiMoldedCaseRecord active = (MultiMoldedCaseRecord)t.DataContext;
       t.Tag = "Units s/ms/cy"; // Force this one to refresh to the current setting as in Editable Line Controls OnClick
       mg.EntryBoxMouseDown(t);
     }
