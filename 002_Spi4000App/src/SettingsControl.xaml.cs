@@ -257,7 +257,7 @@ namespace Spi4000App
                 else
                 {
                     // 240V selected, but not there
-                    MessageWindow m = new MessageWindow(Properties.Resources.LineInputNot240, "30");
+                    new MessageWindow(Properties.Resources.LineInputNot240, "30");
                 }
                 g.Settings.OnPropertyChanged();
             }
@@ -279,7 +279,7 @@ namespace Spi4000App
         }
         protected void UpdateFirmware()
         {
-            MessageWindow m = new MessageWindow("Update firware TBD", "30");
+            new MessageWindow("Update firware TBD", "30");
         }
 
         private void OnChangeDatabase(object sender, RoutedEventArgs e)
@@ -295,7 +295,7 @@ namespace Spi4000App
         private void WebTrInfoButton_Click(object sender, RoutedEventArgs e)
         {
             String infoMessage = Properties.Resources.WebToolTransferMessage + Environment.NewLine + g.Settings.WebServerIpMessage;
-            MessageWindow m = new MessageWindow(infoMessage, "20");
+            new MessageWindow(infoMessage, "20");
         }
 
         private void SoftwareUpdateButton_Click(object sender, RoutedEventArgs e)
