@@ -231,8 +231,7 @@ namespace Spi4000App
                         // pulse is sent.
                         if (g.ActiveElementObj.controlParms.fPercentOutput > 100)
                         {
-                            string sz = Spi4000App.Properties.Resources.Over100Percent;
-                            g.Message(sz);
+                            g.Message(Spi4000App.Properties.Resources.Over100Percent);
                             return;
                         }
                         if (TestObj.Max > 0)
@@ -273,8 +272,7 @@ namespace Spi4000App
                     else
                     {
                         //'Run Pickup first, then click the timing value to run the test.'
-                        string sOver = Spi4000App.Properties.Resources.RunPickupFirstMsg;
-                        g.Message(sOver);
+                        g.Message(Spi4000App.Properties.Resources.RunPickupFirstMsg);
                         return;
                     }
                 }//End If Has LongTime Curve
@@ -541,7 +539,7 @@ namespace Spi4000App
             Button btn = (Button)sender;
             if (this.m_TestElement != null)
             {
-                TestElement element = (TestElement)m_TestElement;
+                TestElement element = m_TestElement;
                 // Hide is offered only for forced, empty comments, because text keeps them visible
                 // anyway.
                 if ((element.m_bForceCommentsVisible == true) && (element.Comments == ""))

@@ -203,8 +203,7 @@ namespace Spi4000App
         {
             get
             {
-                double dFreq = g.spiInterface.LineFreq;
-                return dFreq;
+                return g.spiInterface.LineFreq;
             }
         }
         public string Temperature
@@ -570,7 +569,7 @@ namespace Spi4000App
 
             bool bResult = true;
             Picker picker = new Picker(list, 600.0);
-            if (((Window)picker).ShowDialog() == true)
+            if (picker.ShowDialog() == true)
             {
                 if (picker.RetValStr == Resources.PdbInitAll)
                 {
