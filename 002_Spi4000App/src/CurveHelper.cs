@@ -8,7 +8,6 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows;
 using System.Xml;
-using G = Spi4000App.g;
 
 namespace Spi4000App
 {
@@ -50,7 +49,7 @@ namespace Spi4000App
                 // A cancelled dialog changes nothing.
                 return;
             }
-            BreakerInfoClass bInfo = G.Data.BreakerInfo;
+            BreakerInfoClass bInfo = g.Data.BreakerInfo;
 
             if (bLoadAsUpperLowerBands)
             {
@@ -64,7 +63,7 @@ namespace Spi4000App
                 // 1,2,3,10,5,2 gives Min 1,2,3,10 and Max 2,5.
                 bool HaveSeenTransition = false;
                 double PreviousX = 0;
-                foreach (CurvePoint p in G.EasyTccPhase)
+                foreach (CurvePoint p in g.EasyTccPhase)
                 {
                     if (p.X < PreviousX)
                     {
@@ -93,7 +92,7 @@ namespace Spi4000App
                 // with the last phase X.
                 HaveSeenTransition = false;
                 PreviousX = 0;
-                foreach (CurvePoint p in G.EasyTccGround)
+                foreach (CurvePoint p in g.EasyTccGround)
                 {
                     if (p.X < PreviousX)
                     {
@@ -110,8 +109,8 @@ namespace Spi4000App
                     PreviousX = p.X;
                 }
                 // Emptied after the split so the next import starts from empty lists.
-                G.EasyTccPhase.Clear();
-                G.EasyTccGround.Clear();
+                g.EasyTccPhase.Clear();
+                g.EasyTccGround.Clear();
 
                 // The source is set first: the sensor setter reloads the curve, and a script
                 // source would run again over the bands just split.
@@ -120,25 +119,25 @@ namespace Spi4000App
                 bInfo.TapOrPlugRating = Import.SensorRating;
                 bInfo.Manufacturer = Import.Manufacturer;
                 bInfo.Model = Import.Model;
-                G.LongTimeElement.m_PickupFactor = Import.LtPickup.ToString();
-                G.LongTimeElement.m_Band = Import.LtCurve;
-                G.ShortTimeElement.m_PickupFactor = Import.StPickup.ToString();
-                G.ShortTimeElement.m_Band = Import.StCurve;
-                G.ShortTimeElement.m_I2t = Import.I2t_In;
-                G.GroundElement.m_PickupFactor = Import.GfPickup.ToString();
-                G.GroundElement.m_Band = Import.GfCurve;
-                G.GroundElement.m_I2t = Import.GroundI2t_In;
-                G.InstElement.m_PickupFactor = Import.InstPickup.ToString();
+                g.LongTimeElement.m_PickupFactor = Import.LtPickup.ToString();
+                g.LongTimeElement.m_Band = Import.LtCurve;
+                g.ShortTimeElement.m_PickupFactor = Import.StPickup.ToString();
+                g.ShortTimeElement.m_Band = Import.StCurve;
+                g.ShortTimeElement.m_I2t = Import.I2t_In;
+                g.GroundElement.m_PickupFactor = Import.GfPickup.ToString();
+                g.GroundElement.m_Band = Import.GfCurve;
+                g.GroundElement.m_I2t = Import.GroundI2t_In;
+                g.InstElement.m_PickupFactor = Import.InstPickup.ToString();
 
                 // Settings must be copied in before the multiple check and the derived curves are
                 // built.
-                G.Data.ValidateMultiple();
+                g.Data.ValidateMultiple();
                 bInfo.IsCurveCurrent = true;
                 bInfo.IsGroundCurveCurrent = true;
-                G.Data.BreakerInfo.CreateDerivedCurves();
+                g.Data.BreakerInfo.CreateDerivedCurves();
                 // The sensor setter wrote the point tags from the previous curve; these are the
                 // imported ones.
-                G.Data.BreakerInfo.UpdateCurvePointsTags();
+                g.Data.BreakerInfo.UpdateCurvePointsTags();
                 bInfo.IsImportedCurve = true;
             }
         }
@@ -191,7 +190,7 @@ namespace Spi4000App
         }
 
         /// <summary>
-        /// Adds to G.EasyTccPhase and G.EasyTccGround without clearing them first.
+        /// Adds to g.EasyTccPhase and g.EasyTccGround without clearing them first.
         /// </summary>
         public static void ReadTccXML(string filename)
         {
@@ -220,15 +219,15 @@ namespace Spi4000App
             double value = 0;
             Str = StripXmlTag(Str);
             // Leading characters are stripped before parsing.
-            Str = G.StripUntilNonNum(Str);
+            Str = g.StripUntilNonNum(Str);
             double.TryParse(Str, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value);
             return value;
         }
         public static void PrepareCurve()
         {
-            G.Data.ValidateMultiple();
-            G.Data.BreakerInfo.CreateDerivedCurves();
-            G.Data.BreakerInfo.IsImportedCurve = false;
+            g.Data.ValidateMultiple();
+            g.Data.BreakerInfo.CreateDerivedCurves();
+            g.Data.BreakerInfo.IsImportedCurve = false;
         }
         private static double PuTolerance(double d,double Default)
         {
@@ -341,11 +340,11 @@ namespace Spi4000App
                 // curve. All other points go to phase.
                 if (Path.Contains("CurvePointsGF"))
                 {
-                    G.EasyTccGround.Add(new CurvePoint(x, y));
+                    g.EasyTccGround.Add(new CurvePoint(x, y));
                 }
                 else
                 {
-                    G.EasyTccPhase.Add(new CurvePoint(x, y));
+                    g.EasyTccPhase.Add(new CurvePoint(x, y));
                 }
             }
         }
@@ -367,38 +366,38 @@ namespace Spi4000App
         /// </summary>
         public static bool LoadCurve()
         {
-            if (G.Data.BreakerInfo.Name == Resources.GenericBreaker)
+            if (g.Data.BreakerInfo.Name == Resources.GenericBreaker)
             { return true; }
             bool RetVal = true;
-            if (G.Data.BreakerInfo.BreakerSource == SourceEnum.LIBRARY)
+            if (g.Data.BreakerInfo.BreakerSource == SourceEnum.LIBRARY)
             {
                 Logger.Log("Loading Curve from library, should not connect to database");
                 return true;
             }
             else
             {
-                if (G.Data.BreakerInfo.BreakerSource == SourceEnum.SCRIPT)
+                if (g.Data.BreakerInfo.BreakerSource == SourceEnum.SCRIPT)
                 {
                     // If the script file is missing, RetVal stays true and no curve is built.
-                    if (File.Exists(G.Data.BreakerInfo.CurveFile))
+                    if (File.Exists(g.Data.BreakerInfo.CurveFile))
                     {
-                        List<string> CurveLines = CurveFileList.ReadSrcLines(G.Data.BreakerInfo.CurveFile);
+                        List<string> CurveLines = CurveFileList.ReadSrcLines(g.Data.BreakerInfo.CurveFile);
                         string CurveScript = string.Join("\n", CurveLines);
                         if (!string.IsNullOrEmpty(CurveScript))
                         {
-                            G.Data.BreakerInfo.CurveScript = CurveScript;
+                            g.Data.BreakerInfo.CurveScript = CurveScript;
                             RetVal = RunScriptAndMakeCurve(CurveScript);
                             // peek into the script to get the notes
                             int i1 = CurveLines.FindIndex(item => item.Contains("UserNotes"));
                             int i2 = CurveLines.FindIndex(item => item.Contains("EndUserNotes"));
-                            G.Data.BreakerInfo.m_Notes = "";
+                            g.Data.BreakerInfo.m_Notes = "";
                             if (i2 > i1 + 1)
                             {
                                 List<string> TmpNotes = CurveLines.GetRange(i1 + 1, i2 - i1 - 1);
                                 // This drops the first character of each note line. Lines of one
                                 // character or less become empty.
                                 TmpNotes = TmpNotes.Select(s => s.Length > 1 ? s.Substring(1) : string.Empty).ToList();
-                                G.Data.BreakerInfo.m_Notes = string.Join("\n", TmpNotes);
+                                g.Data.BreakerInfo.m_Notes = string.Join("\n", TmpNotes);
                             }
                         }
                         else
@@ -408,8 +407,8 @@ namespace Spi4000App
                     }
                 }
             }
-            G.UpdatePickupModes();
-            G.Data.BreakerInfo.UpdateCurvePointsTags();
+            g.UpdatePickupModes();
+            g.Data.BreakerInfo.UpdateCurvePointsTags();
             return RetVal;
         }
 
@@ -433,27 +432,27 @@ namespace Spi4000App
         /// </summary>
         private static void SetParamsUsingMainApp(ref PelneRix.PowerDBCurveInfo CurveParams)
         {
-            CurveParams.LT_PU = G.LongTimeElement.dPickupFactor;
-            CurveParams.LTBand = G.LongTimeElement.m_Band;
-            CurveParams.ST_PU = G.ShortTimeElement.dPickupFactor;
-            CurveParams.STBand = G.ShortTimeElement.m_Band;
-            CurveParams.INST_PU = G.InstElement.dPickupFactor;
-            CurveParams.GND_PU = G.GroundElement.PickupFactorStr;
-            CurveParams.GNDBand = G.GroundElement.m_Band;
-            CurveParams.I2T = G.ShortTimeElement.m_I2t;
-            CurveParams.GndI2T = G.GroundElement.m_I2t;
+            CurveParams.LT_PU = g.LongTimeElement.dPickupFactor;
+            CurveParams.LTBand = g.LongTimeElement.m_Band;
+            CurveParams.ST_PU = g.ShortTimeElement.dPickupFactor;
+            CurveParams.STBand = g.ShortTimeElement.m_Band;
+            CurveParams.INST_PU = g.InstElement.dPickupFactor;
+            CurveParams.GND_PU = g.GroundElement.PickupFactorStr;
+            CurveParams.GNDBand = g.GroundElement.m_Band;
+            CurveParams.I2T = g.ShortTimeElement.m_I2t;
+            CurveParams.GndI2T = g.GroundElement.m_I2t;
             // The long-time I²t setting is passed to the script negated, as the slope.
-            CurveParams.LtSlope = G.LongTimeElement.m_I2t * -1;
-            CurveParams.SensorRating = G.Data.BreakerInfo.TapOrPlugRating;
-            CurveParams.GroundSensorRating = G.Data.BreakerInfo.GroundTapOrPlugRating;
+            CurveParams.LtSlope = g.LongTimeElement.m_I2t * -1;
+            CurveParams.SensorRating = g.Data.BreakerInfo.TapOrPlugRating;
+            CurveParams.GroundSensorRating = g.Data.BreakerInfo.GroundTapOrPlugRating;
             // A ground sensor rating of 0 means there is none, so the phase rating is used
             // instead.
             if (CurveParams.GroundSensorRating == 0)
             {
-                CurveParams.GroundSensorRating = G.Data.BreakerInfo.TapOrPlugRating;
+                CurveParams.GroundSensorRating = g.Data.BreakerInfo.TapOrPlugRating;
             }
-            CurveParams.PlugRating = G.Data.BreakerInfo.TapOrPlugRating;
-            CurveParams.FrameSize = G.Data.BreakerInfo.FrameSize;
+            CurveParams.PlugRating = g.Data.BreakerInfo.TapOrPlugRating;
+            CurveParams.FrameSize = g.Data.BreakerInfo.FrameSize;
         }
         /// <summary>
         /// Applies what the script's settings pass returned: option lists, entry permissions,
@@ -469,84 +468,84 @@ namespace Spi4000App
             ParseParm(ELEMENTS.GROUND_FAULT, vbsParams.GroundCurveOptions, IsPickup: false);
             ParseParm(ELEMENTS.GROUND_FAULT, vbsParams.GroundPickupOptions, IsPickup: true);
 
-            G.Data.BreakerInfo.AllowPickupEntry = vbsParams.AllowPickupEntry;
-            G.Data.BreakerInfo.AllowDelayEntry = vbsParams.AllowDelayEntry;
+            g.Data.BreakerInfo.AllowPickupEntry = vbsParams.AllowPickupEntry;
+            g.Data.BreakerInfo.AllowDelayEntry = vbsParams.AllowDelayEntry;
 
-            G.LongTimeElement.m_bAllowDelayEntry = vbsParams.AllowLtDelayEntry;
-            G.ShortTimeElement.m_bAllowDelayEntry = vbsParams.AllowStDelayEntry;
-            G.GroundElement.m_bAllowDelayEntry = vbsParams.AllowGndDelayEntry;
-            G.LongTimeElement.m_bAllowPickupEntry = vbsParams.AllowLtPickupEntry;
-            G.ShortTimeElement.m_bAllowPickupEntry = vbsParams.AllowStPickupEntry;
-            G.GroundElement.m_bAllowPickupEntry = vbsParams.AllowGndPickupEntry;
-            G.Data.BreakerInfo.IsInstPuMultOfLt = vbsParams.IsInstPuMultOfLt;
-            G.Data.BreakerInfo.IsShortTimePuMultOfLt = vbsParams.IsShortTimePuMultOfLt;
-            G.Data.m_AlternateSettings.CopyCommon();
-            G.PickupFactorLabel = vbsParams.PickupLabel;
-            G.Data.BreakerInfo.BandLabel = G.Translate(vbsParams.CurveLabel);
-            G.Data.BreakerInfo.SensorOrFrameLbl = Resources.SensorRating;
+            g.LongTimeElement.m_bAllowDelayEntry = vbsParams.AllowLtDelayEntry;
+            g.ShortTimeElement.m_bAllowDelayEntry = vbsParams.AllowStDelayEntry;
+            g.GroundElement.m_bAllowDelayEntry = vbsParams.AllowGndDelayEntry;
+            g.LongTimeElement.m_bAllowPickupEntry = vbsParams.AllowLtPickupEntry;
+            g.ShortTimeElement.m_bAllowPickupEntry = vbsParams.AllowStPickupEntry;
+            g.GroundElement.m_bAllowPickupEntry = vbsParams.AllowGndPickupEntry;
+            g.Data.BreakerInfo.IsInstPuMultOfLt = vbsParams.IsInstPuMultOfLt;
+            g.Data.BreakerInfo.IsShortTimePuMultOfLt = vbsParams.IsShortTimePuMultOfLt;
+            g.Data.m_AlternateSettings.CopyCommon();
+            g.PickupFactorLabel = vbsParams.PickupLabel;
+            g.Data.BreakerInfo.BandLabel = g.Translate(vbsParams.CurveLabel);
+            g.Data.BreakerInfo.SensorOrFrameLbl = Resources.SensorRating;
             if (vbsParams.SensorRatingLbl != "")
-            { G.Data.BreakerInfo.SensorOrFrameLbl = G.Translate(vbsParams.SensorRatingLbl); }
-            G.Data.BreakerInfo.GroundSensorOrFrameLbl = "";
+            { g.Data.BreakerInfo.SensorOrFrameLbl = g.Translate(vbsParams.SensorRatingLbl); }
+            g.Data.BreakerInfo.GroundSensorOrFrameLbl = "";
             if(vbsParams.GroundSensorRatingLbl != "")
-            { G.Data.BreakerInfo.GroundSensorOrFrameLbl = G.Translate(vbsParams.GroundSensorRatingLbl); }
-            G.Data.BreakerInfo.PlugRatingLbl = Resources.PlugRating;
+            { g.Data.BreakerInfo.GroundSensorOrFrameLbl = g.Translate(vbsParams.GroundSensorRatingLbl); }
+            g.Data.BreakerInfo.PlugRatingLbl = Resources.PlugRating;
             if (vbsParams.PlugRatingLabel != "")
-            { G.Data.BreakerInfo.PlugRatingLbl = G.Translate(vbsParams.PlugRatingLabel); }
+            { g.Data.BreakerInfo.PlugRatingLbl = g.Translate(vbsParams.PlugRatingLabel); }
             if (vbsParams.FrameSizeLabel != "")
-            { G.Data.BreakerInfo.SensorOrFrameLbl = G.Translate(vbsParams.FrameSizeLabel); }
-            G.Data.BreakerInfo.TapOrPlugLbl = Resources.Tap;
+            { g.Data.BreakerInfo.SensorOrFrameLbl = g.Translate(vbsParams.FrameSizeLabel); }
+            g.Data.BreakerInfo.TapOrPlugLbl = Resources.Tap;
             if (vbsParams.PlugRatingLabel != "")
-            { G.Data.BreakerInfo.TapOrPlugLbl = G.Translate(vbsParams.PlugRatingLabel); }
-            G.Data.BreakerInfo.I2tOptions = vbsParams.I2tOptions;
-            G.Data.BreakerInfo.I2tOptions = vbsParams.I2tOptions;
-            G.Data.BreakerInfo.GndI2tOptions = vbsParams.GndI2tOptions;
-            G.Data.BreakerInfo.LtInTOptions = vbsParams.LtInTOptions;
-            G.Data.BreakerInfo.IsCurveCurrent = vbsParams.IsAmpCurve;
-            G.Data.BreakerInfo.IsGroundCurveCurrent = vbsParams.IsGndAmpCurve;
+            { g.Data.BreakerInfo.TapOrPlugLbl = g.Translate(vbsParams.PlugRatingLabel); }
+            g.Data.BreakerInfo.I2tOptions = vbsParams.I2tOptions;
+            g.Data.BreakerInfo.I2tOptions = vbsParams.I2tOptions;
+            g.Data.BreakerInfo.GndI2tOptions = vbsParams.GndI2tOptions;
+            g.Data.BreakerInfo.LtInTOptions = vbsParams.LtInTOptions;
+            g.Data.BreakerInfo.IsCurveCurrent = vbsParams.IsAmpCurve;
+            g.Data.BreakerInfo.IsGroundCurveCurrent = vbsParams.IsGndAmpCurve;
 
             // The visibility of the first long-time row follows the script unless the user has
             // overridden it. The ground sensor and neutral flags below follow the same rule.
-            TestRecord lt_10x = G.LongTimeElement.Records[0];
+            TestRecord lt_10x = g.LongTimeElement.Records[0];
             if (!lt_10x.OverRideRowVisible)
             {
                 lt_10x.RowVisible = (vbsParams.HasLtPickupTest == true) ? Visibility.Visible : Visibility.Collapsed;
             }
-            if (!G.Data.BreakerInfo.m_bOverRideUseGroundSensor)
+            if (!g.Data.BreakerInfo.m_bOverRideUseGroundSensor)
             {
-                G.Data.BreakerInfo.UseGroundSensor = vbsParams.HasGroundSensor;
+                g.Data.BreakerInfo.UseGroundSensor = vbsParams.HasGroundSensor;
             }
-            if (!G.Data.BreakerInfo.m_bOverRideHasNeutral)
+            if (!g.Data.BreakerInfo.m_bOverRideHasNeutral)
             {
-                G.Data.BreakerInfo.m_bHasNeutral = vbsParams.HasNeutralTests;
+                g.Data.BreakerInfo.m_bHasNeutral = vbsParams.HasNeutralTests;
             }
-            G.Data.BreakerInfo.PlugRatingEnabled = vbsParams.PlugRatingEnabled;
-            G.Data.BreakerInfo.IsFrameUsedAsMult = vbsParams.FrameAsMultEnabled;
+            g.Data.BreakerInfo.PlugRatingEnabled = vbsParams.PlugRatingEnabled;
+            g.Data.BreakerInfo.IsFrameUsedAsMult = vbsParams.FrameAsMultEnabled;
 
-            G.LongTimeElement.m_ePickupMode = G.GetPickupModeFromStr(vbsParams.LtPickupMode);
-            G.ShortTimeElement.m_ePickupMode = G.GetPickupModeFromStr(vbsParams.StPickupMode);
-            G.InstElement.m_ePickupMode = G.GetPickupModeFromStr(vbsParams.InstPickupMode);
-            G.GroundElement.m_ePickupMode = G.GetPickupModeFromStr(vbsParams.GndPickupMode);
+            g.LongTimeElement.m_ePickupMode = g.GetPickupModeFromStr(vbsParams.LtPickupMode);
+            g.ShortTimeElement.m_ePickupMode = g.GetPickupModeFromStr(vbsParams.StPickupMode);
+            g.InstElement.m_ePickupMode = g.GetPickupModeFromStr(vbsParams.InstPickupMode);
+            g.GroundElement.m_ePickupMode = g.GetPickupModeFromStr(vbsParams.GndPickupMode);
 
-            G.LongTimeElement.MaxPuTol = vbsParams.LtMaxPuTol;
-            G.LongTimeElement.MinPuTol = vbsParams.LtMinPuTol;
+            g.LongTimeElement.MaxPuTol = vbsParams.LtMaxPuTol;
+            g.LongTimeElement.MinPuTol = vbsParams.LtMinPuTol;
             // A tolerance the script leaves as NaN falls back to the long-time tolerance.
-            G.ShortTimeElement.MaxPuTol = PuTolerance(vbsParams.StMaxPuTol,vbsParams.LtMaxPuTol);
-            G.ShortTimeElement.MinPuTol = PuTolerance(vbsParams.StMinPuTol, vbsParams.LtMinPuTol);
-            G.InstElement.MaxPuTol = PuTolerance(vbsParams.InstMaxPuTol, vbsParams.LtMaxPuTol);
-            G.InstElement.MinPuTol = PuTolerance(vbsParams.InstMinPuTol, vbsParams.LtMinPuTol);
-            G.GroundElement.MaxPuTol = PuTolerance(vbsParams.GndMaxPuTol, vbsParams.LtMaxPuTol);
-            G.GroundElement.MinPuTol = PuTolerance(vbsParams.GndMinPuTol, vbsParams.LtMinPuTol);
+            g.ShortTimeElement.MaxPuTol = PuTolerance(vbsParams.StMaxPuTol,vbsParams.LtMaxPuTol);
+            g.ShortTimeElement.MinPuTol = PuTolerance(vbsParams.StMinPuTol, vbsParams.LtMinPuTol);
+            g.InstElement.MaxPuTol = PuTolerance(vbsParams.InstMaxPuTol, vbsParams.LtMaxPuTol);
+            g.InstElement.MinPuTol = PuTolerance(vbsParams.InstMinPuTol, vbsParams.LtMinPuTol);
+            g.GroundElement.MaxPuTol = PuTolerance(vbsParams.GndMaxPuTol, vbsParams.LtMaxPuTol);
+            g.GroundElement.MinPuTol = PuTolerance(vbsParams.GndMinPuTol, vbsParams.LtMinPuTol);
             // Identity fields from the script fill in only a blank manufacturer, so imported or
             // entered values are kept.
-            if (G.Data.BreakerInfo.Manufacturer == "")
+            if (g.Data.BreakerInfo.Manufacturer == "")
             {
-                G.Data.BreakerInfo.Manufacturer = vbsParams.Manufacturer;
-                G.Data.BreakerInfo.Family = vbsParams.Family;
-                G.Data.BreakerInfo.Model = vbsParams.Model;
+                g.Data.BreakerInfo.Manufacturer = vbsParams.Manufacturer;
+                g.Data.BreakerInfo.Family = vbsParams.Family;
+                g.Data.BreakerInfo.Model = vbsParams.Model;
             }
-            G.Data.BreakerInfo.TripUnit = vbsParams.TripUnit;
-            G.Data.BreakerInfo.CurveName = vbsParams.CurveName;
-            G.Data.BreakerInfo.BreakerType = vbsParams.IsAirFrame ? BreakerInfoClass.TypeEnum.AIR_FRAME : BreakerInfoClass.TypeEnum.MOLDED_CASE;
+            g.Data.BreakerInfo.TripUnit = vbsParams.TripUnit;
+            g.Data.BreakerInfo.CurveName = vbsParams.CurveName;
+            g.Data.BreakerInfo.BreakerType = vbsParams.IsAirFrame ? BreakerInfoClass.TypeEnum.AIR_FRAME : BreakerInfoClass.TypeEnum.MOLDED_CASE;
         }
 
         /// <summary>
@@ -585,22 +584,22 @@ namespace Spi4000App
 
                         if (OK)
                         {
-                            G.Data.BreakerInfo.MinCurve = ConvertPointsFromPelneRix(Min);
-                            G.Data.BreakerInfo.MaxCurve = ConvertPointsFromPelneRix(Max);
+                            g.Data.BreakerInfo.MinCurve = ConvertPointsFromPelneRix(Min);
+                            g.Data.BreakerInfo.MaxCurve = ConvertPointsFromPelneRix(Max);
                         }
 
                         // Ground bands are computed only when ground pickup is not Off. Otherwise
                         // they are emptied so no earlier ground band remains.
-                        if (OK && G.GroundElement.PickupFactorStr != G.OffStr)
+                        if (OK && g.GroundElement.PickupFactorStr != g.OffStr)
                         {
                             OK = Eval.RunGroundCurve(Min, Max);
-                            G.Data.BreakerInfo.MinGndCurve = ConvertPointsFromPelneRix(Min);
-                            G.Data.BreakerInfo.MaxGndCurve = ConvertPointsFromPelneRix(Max);
+                            g.Data.BreakerInfo.MinGndCurve = ConvertPointsFromPelneRix(Min);
+                            g.Data.BreakerInfo.MaxGndCurve = ConvertPointsFromPelneRix(Max);
                         }
                         else
                         {
-                            G.Data.BreakerInfo.MinGndCurve.Clear();
-                            G.Data.BreakerInfo.MaxGndCurve.Clear();
+                            g.Data.BreakerInfo.MinGndCurve.Clear();
+                            g.Data.BreakerInfo.MaxGndCurve.Clear();
                         }
                         if (ScriptParams.LogLines != "")
                         {
@@ -614,7 +613,7 @@ namespace Spi4000App
                 }
                 if (!OK)
                 {
-                    G.Message(Eval.GetErrorLines(), false);
+                    g.Message(Eval.GetErrorLines(), false);
                 }
             }
             return OK;
@@ -627,9 +626,9 @@ namespace Spi4000App
         {
             bool OK = MakeCurveUsingPelneRix(CurveScript);
             PrepareCurve();
-            if (G.Settings.LogCurvePointsToFile)
+            if (g.Settings.LogCurvePointsToFile)
             {
-                BreakerInfoClass localInfo = G.Data.BreakerInfo;
+                BreakerInfoClass localInfo = g.Data.BreakerInfo;
                 LogCurve(localInfo.MinCurve, "Min Phase");
                 LogCurve(localInfo.MaxCurve, "Max Phase");
                 LogCurve(localInfo.MinGndCurve, "Min Ground");
@@ -663,7 +662,7 @@ namespace Spi4000App
                 return;
             }
 
-            TestElement lElement = G.Data.TimingPuTests[(int)elementEnum];
+            TestElement lElement = g.Data.TimingPuTests[(int)elementEnum];
 
             // The whole option string is lowercased.
             str = str.ToLower();
@@ -778,12 +777,12 @@ namespace Spi4000App
         /// </summary>
         public static string GetCurveDir()
         {
-            return G.RegistryReadStr(RegKey.CURVE_DIR, @"C:\");
+            return g.RegistryReadStr(RegKey.CURVE_DIR, @"C:\");
         }
         public static void SetCurveDir(string fileName)
         {
             string Directory = new FileInfo(fileName).DirectoryName;
-            G.RegistryWriteStr(RegKey.CURVE_DIR, Directory);
+            g.RegistryWriteStr(RegKey.CURVE_DIR, Directory);
         }
         /// <summary>
         /// Returns true only when a file was chosen. The file and its folder are then stored for
@@ -799,11 +798,11 @@ namespace Spi4000App
             Logger.Log("before get curve dir");
             openFileDialog.InitialDirectory = GetCurveDir();
             Logger.Log("before get file info ");
-            if (!string.IsNullOrWhiteSpace(G.Data.BreakerInfo.CurveFile))
+            if (!string.IsNullOrWhiteSpace(g.Data.BreakerInfo.CurveFile))
             {
                 try
                 {
-                    openFileDialog.FileName = new FileInfo(G.Data.BreakerInfo.CurveFile).Name;
+                    openFileDialog.FileName = new FileInfo(g.Data.BreakerInfo.CurveFile).Name;
                 }
                 catch (Exception e)
                 {
@@ -826,9 +825,9 @@ namespace Spi4000App
             if ((ran).Value)
             {
                 RetVal = true;
-                G.Data.BreakerInfo.CurveFile = openFileDialog.FileName;
-                G.RegistryWriteStr(RegKey.CURVE_FILE, G.Data.BreakerInfo.CurveFile);
-                CurveHelper.SetCurveDir(G.Data.BreakerInfo.CurveFile);
+                g.Data.BreakerInfo.CurveFile = openFileDialog.FileName;
+                g.RegistryWriteStr(RegKey.CURVE_FILE, g.Data.BreakerInfo.CurveFile);
+                CurveHelper.SetCurveDir(g.Data.BreakerInfo.CurveFile);
             }
             return RetVal;
         }

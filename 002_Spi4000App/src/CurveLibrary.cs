@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using SevenZip.Compression.LZMA;
-using GlobalVarsAccessor = Spi4000App.g;
 
 namespace Spi4000App
 {
@@ -48,10 +47,10 @@ namespace Spi4000App
             else
             {
                 Logger.Log($"GetManufactures() CurveData is null");
-                GlobalVarsAccessor.m_bDatabaseOk = false;
+                g.m_bDatabaseOk = false;
                 // Of the getters, only this one asks the user to reconnect; the others just log
                 // and clear the flag.
-                GlobalVarsAccessor.Message(Properties.Resources.CurvesDataEmptyReconnect, false);
+                g.Message(Properties.Resources.CurvesDataEmptyReconnect, false);
                 return new List<string>();
             }
         }
@@ -76,7 +75,7 @@ namespace Spi4000App
             else
             {
                 Logger.Log($"GetFamalies() CurveData is null");
-                GlobalVarsAccessor.m_bDatabaseOk = false;
+                g.m_bDatabaseOk = false;
                 return new List<string>();
             }
         }
@@ -102,7 +101,7 @@ namespace Spi4000App
             else
             {
                 Logger.Log($"GetModels() CurveData is null");
-                GlobalVarsAccessor.m_bDatabaseOk = false;
+                g.m_bDatabaseOk = false;
                 return new List<string>();
             }
         }
@@ -127,7 +126,7 @@ namespace Spi4000App
             else
             {
                 Logger.Log($"GetTripUnits() CurveData is null");
-                GlobalVarsAccessor.m_bDatabaseOk = false;
+                g.m_bDatabaseOk = false;
                 return new List<string>();
             }
         }
@@ -165,7 +164,7 @@ namespace Spi4000App
             else
             {
                 Logger.Log($"GetCurveNames() CurveData is null");
-                GlobalVarsAccessor.m_bDatabaseOk = false;
+                g.m_bDatabaseOk = false;
                 return new List<string>();
             }
         }
@@ -302,13 +301,13 @@ namespace Spi4000App
                 var t = queryResults?.Count() ?? -1;
                 if (t == 0)
                 {
-                    GlobalVarsAccessor.Message(Properties.Resources.CurveDoesNotExist, false);
+                    g.Message(Properties.Resources.CurveDoesNotExist, false);
                 }
                 else if (t == -1)
                 {
                     Logger.Log($"ReadFromDatabase - Curves were null");
-                    GlobalVarsAccessor.m_bDatabaseOk = false;
-                    GlobalVarsAccessor.Message(Properties.Resources.CurveDoesNotExist, false);
+                    g.m_bDatabaseOk = false;
+                    g.Message(Properties.Resources.CurveDoesNotExist, false);
                 }
                 else
                 {
@@ -321,7 +320,7 @@ namespace Spi4000App
                     }
                     catch (Exception excp)
                     {
-                        GlobalVarsAccessor.Message(Properties.Resources.FailedToDeserialize, false);
+                        g.Message(Properties.Resources.FailedToDeserialize, false);
                         Logger.Log($"ReadFromDatabase - ", excp);
                     }
                 }
@@ -329,8 +328,8 @@ namespace Spi4000App
             else
             {
                 Logger.Log($"ReadFromDatabase - CurveData is null");
-                GlobalVarsAccessor.m_bDatabaseOk = false;
-                GlobalVarsAccessor.Message(Properties.Resources.CurvesDataEmptyReconnect, false);
+                g.m_bDatabaseOk = false;
+                g.Message(Properties.Resources.CurvesDataEmptyReconnect, false);
             }
             return bResult;
         }
