@@ -340,12 +340,10 @@ namespace Spi4000App
         }
 
         public void CloneMainSettings() {
-            // The TimingPuTests indices here are literal numbers, not puType values. Each pairing
-            // depends on the order of that list and has to change if the list is reordered.
-            g.Data.m_AlternateSettings.m_ShortTime.SetFrom(g.Data.TimingPuTests[1]);
-            g.Data.m_AlternateSettings.m_LongTime.SetFrom(g.Data.TimingPuTests[2]);
-            g.Data.m_AlternateSettings.m_Inst.SetFrom(g.Data.TimingPuTests[3]);
-            g.Data.m_AlternateSettings.m_GroundFault.SetFrom(g.Data.TimingPuTests[4]);
+            g.Data.m_AlternateSettings.m_ShortTime.SetFrom(g.Data.TimingPuTests[(int)puType.SHORTTIME]);
+            g.Data.m_AlternateSettings.m_LongTime.SetFrom(g.Data.TimingPuTests[(int)puType.LONGTIME]);
+            g.Data.m_AlternateSettings.m_Inst.SetFrom(g.Data.TimingPuTests[(int)puType.INST]);
+            g.Data.m_AlternateSettings.m_GroundFault.SetFrom(g.Data.TimingPuTests[(int)puType.GROUNDFAULT]);
         }
 
         public override void Refresh()
