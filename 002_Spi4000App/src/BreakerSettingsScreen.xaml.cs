@@ -431,20 +431,20 @@ namespace Spi4000App
         public void OnEditCurve(object sender, RoutedEventArgs e) {
             // The label names the action the toggle will perform, so "off" is shown while logging
             // is on.
-            var S1 = g.Settings.LogCurvePointsToFile ? Properties.Resources.LogPointsOff : Properties.Resources.LogPointsOn;
-            var S2 = bLargeGraph ? Properties.Resources.DisplaySmallGraph : Properties.Resources.DisplayLargeGraph;
+            var sLogPointsOption = g.Settings.LogCurvePointsToFile ? Properties.Resources.LogPointsOff : Properties.Resources.LogPointsOn;
+            var sGraphSizeOption = bLargeGraph ? Properties.Resources.DisplaySmallGraph : Properties.Resources.DisplayLargeGraph;
             var Lst = new List<String> {
                 HasGroundSensorLbl,
                 HasNeutralTestsStr,
                 HasLongTimePickupStr,
                 Properties.Resources.VbEdit,
                 Properties.Resources.VbLoad,
-                S1,
+                sLogPointsOption,
                 Properties.Resources.ViewLogFile,
                 Properties.Resources.ClearLog,
                 Properties.Resources.LoadEasyTcc,
                 Properties.Resources.HelpOnScript,
-                S2
+                sGraphSizeOption
             };
             // The clear option appears only when phase traces exist. Ground traces alone do not
             // add it.
@@ -462,8 +462,7 @@ namespace Spi4000App
             var P = new Picker(Lst, 450);
             if (P.ShowDialog() == true) {
                 if (P.RetValStr == sRefTraces) {
-                    var s= ReferenceTraces.Key ;
-                    var refTraces = Newtonsoft.Json.JsonConvert.DeserializeObject<ReferenceTraces>(sJson.Substring(s.Length));
+                    var refTraces = Newtonsoft.Json.JsonConvert.DeserializeObject<ReferenceTraces>(sJson.Substring(ReferenceTraces.Key.Length));
                     // Both lists are cleared first, so pasted traces replace any loaded ones. The
                     // min trace is added last-to-first and the max trace first-to-last, so each
                     // list runs from the end of min round to the end of max.
@@ -506,7 +505,7 @@ namespace Spi4000App
                     DisplayHasNeutralPicker();
                 else if (P.RetValStr == HasLongTimePickupStr) 
                     DisplayHasLtPickupPicker();
-                else if (P.RetValStr == S1) {
+                else if (P.RetValStr == sLogPointsOption) {
                     g.Settings.LogCurvePointsToFile = !g.Settings.LogCurvePointsToFile;
                     // The message is shown only when logging has just been turned off.
                     if (g.Settings.LogCurvePointsToFile == false)
@@ -522,7 +521,7 @@ namespace Spi4000App
                 } else if (P.RetValStr == Properties.Resources.ViewLogFile) {
                     if (System.IO.File.Exists(g.LogFile))
                         g.HelpTxt(System.IO.File.ReadAllText(g.LogFile));
-                } else if (P.RetValStr == S2) { 
+                } else if (P.RetValStr == sGraphSizeOption) { 
                     ToggleFullScreenGraph();
                 } else if (P.RetValStr == Properties.Resources.LoadEasyTcc) {
                     var P2 = new Picker(new List<string> { Properties.Resources.LoadAsReference, Properties.Resources.LoadAsUpperLowerBands }, 350);
