@@ -786,9 +786,9 @@ namespace Spi4000App
         /// </summary>
         protected List<CurvePoint> ToCurrentCurve(List<CurvePoint> SrcCurve, bool bGround = false)
         {
-            double m_Factor = BaseCurrent(bGround);
+            double factor = BaseCurrent(bGround);
             List<CurvePoint> current = new List<CurvePoint>();
-            foreach (CurvePoint p in SrcCurve) current.Add(new CurvePoint(p.X * m_Factor, p.Y));
+            foreach (CurvePoint p in SrcCurve) current.Add(new CurvePoint(p.X * factor, p.Y));
             return current;
         }
         /// <summary>
@@ -799,14 +799,14 @@ namespace Spi4000App
         /// </summary>
         protected List<CurvePoint> ToMultCurve(List<CurvePoint> SrcCurve, bool bGround = false)
         {
-            double m_Factor = BaseCurrent(bGround);
-            if (m_Factor == 1)
+            double factor = BaseCurrent(bGround);
+            if (factor == 1)
             {
-                m_Factor = bGround ? g.GroundElement.PickupCurrent : g.LongTimeElement.PickupCurrent;
+                factor = bGround ? g.GroundElement.PickupCurrent : g.LongTimeElement.PickupCurrent;
             }
-            List<CurvePoint> current = new List<CurvePoint>();
-            foreach (CurvePoint p in SrcCurve) current.Add(new CurvePoint(p.X / m_Factor, p.Y));
-            return current;
+            List<CurvePoint> multiples = new List<CurvePoint>();
+            foreach (CurvePoint p in SrcCurve) multiples.Add(new CurvePoint(p.X / factor, p.Y));
+            return multiples;
         }
 
 
