@@ -53,7 +53,7 @@ namespace Spi4000App
 
 			if (val4 < 0xFFFFFFFF)
 			{
-				StrSize = (UInt32)val4;
+				StrSize = val4;
 				return;
 			}
 		}
@@ -218,10 +218,10 @@ namespace Spi4000App
 			w.Write(schema);
             Int32 eTol = (Int32)m_eType;
 			w.Write(eTol);
-			w.Write((float)m_fAbsoluteMin);
-			w.Write((float)m_fAbsoluteMax);
-			w.Write((float)m_fPercentMin);
-			w.Write((float)m_fPercentMax);
+			w.Write(m_fAbsoluteMin);
+			w.Write(m_fAbsoluteMax);
+			w.Write(m_fPercentMin);
+			w.Write(m_fPercentMax);
 
 		}
 	}
