@@ -41,8 +41,7 @@ namespace Spi4000App
             {
                 // The stored unit is a fixed symbol rather than the localized picker text, and
                 // anything other than micro-ohm becomes "mV".
-                string s = p.RetValStr == Properties.Resources.OhmMicro ? "µΩ" : "mV";
-                g.Data.m_ContactResistanceData.m_CrUnit = s;
+                g.Data.m_ContactResistanceData.m_CrUnit = p.RetValStr == Properties.Resources.OhmMicro ? "µΩ" : "mV";
                 Refresh();
             }
         }
@@ -78,21 +77,21 @@ namespace Spi4000App
         private void OnOptions(object sender, RoutedEventArgs e)
         {
             List<string> list = new List<string>();
-            ContactResistanceData m_d = g.Data.m_ContactResistanceData;
+            ContactResistanceData crData = g.Data.m_ContactResistanceData;
             // Show and hide are offered only while the comments are exactly "", so neither is
             // listed once text exists.
-            if (m_d.m_bForceCommentsVisible == true && m_d.m_Comments == "")
+            if (crData.m_bForceCommentsVisible == true && crData.m_Comments == "")
                 list.Add(Properties.Resources.Options_Hide_Comments);
-            if (m_d.m_bForceCommentsVisible == false && m_d.m_Comments == "")
+            if (crData.m_bForceCommentsVisible == false && crData.m_Comments == "")
                 list.Add(Properties.Resources.Options_ShowComments);
             list.Add(Properties.Resources.ClearData);
             Picker p = new Picker(list, 400);
             if (p.ShowDialog() == true)
             {
                 if (p.RetValStr == Properties.Resources.Options_ShowComments)
-                    m_d.m_bForceCommentsVisible = true;
+                    crData.m_bForceCommentsVisible = true;
                 if (p.RetValStr == Properties.Resources.Options_Hide_Comments)
-                    m_d.m_bForceCommentsVisible = false;
+                    crData.m_bForceCommentsVisible = false;
                 if (p.RetValStr == Properties.Resources.ClearData)
                     if (mg.Message(Properties.Resources.AreYouSureToClearTest, true))
                         g.Data.m_ContactResistanceData.Clear();
