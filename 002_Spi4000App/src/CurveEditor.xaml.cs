@@ -126,7 +126,6 @@ namespace Spi4000App
 
         protected override void OnClosing(CancelEventArgs e)
         {
-            string FileData = ScriptControl.Text;
             if (bDirty && g.Message(Properties.Resources.SaveCurvePrompt, true))
                 MySaveFile();
             base.OnClosing(e);
