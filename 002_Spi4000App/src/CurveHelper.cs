@@ -172,12 +172,11 @@ namespace Spi4000App
                         double lastY = Math.Log10(lastPoint.Y);
                         double pX = Math.Log10(p.X);
                         double pY = Math.Log10(p.Y);
-                        // This is the fraction of the way from lastPoint to p in log X, not a
-                        // slope.
-                        double slope = (logPointX - lastX) / (pX - lastX);
+                        // The fraction of the way from lastPoint to p in log X.
+                        double fraction = (logPointX - lastX) / (pX - lastX);
 
                         // interpolate linearly on the log-log scale
-                        double logY = lastY + (pY - lastY) * slope;
+                        double logY = lastY + (pY - lastY) * fraction;
                         // time = 10^logY
 
                         Time = Math.Pow(10, logY);
