@@ -672,7 +672,7 @@ namespace Spi4000App
             double MaxValue = 0;
             double StepSize = 0; ;
             string Default = "";
-            string LogStr = IsPickup ? lElement.m_PickupFactor : lElement.m_Band;
+            string Setting = IsPickup ? lElement.m_PickupFactor : lElement.m_Band;
             foreach (string s in sOptions)
             {
                 string[] StrVal = s.Split(':');
@@ -756,17 +756,17 @@ namespace Spi4000App
             }
             // A blank or "0" setting is replaced by the script's default. Any other setting is
             // kept.
-            if (string.IsNullOrWhiteSpace(LogStr) || LogStr == "0")
-            { LogStr = Default; }
+            if (string.IsNullOrWhiteSpace(Setting) || Setting == "0")
+            { Setting = Default; }
 
             if (IsPickup)
             {
-                lElement.m_PickupFactor = LogStr;
+                lElement.m_PickupFactor = Setting;
                 lElement.m_PickupFactorList = ValuesList;
             }
             else
             {
-                lElement.m_Band = LogStr;
+                lElement.m_Band = Setting;
                 lElement.m_BandList = ValuesList;
                 lElement.TranslateBandList();
             }
