@@ -415,12 +415,11 @@ namespace Spi4000App
         {
             List<CurvePoint> LocalCurveList = new List<CurvePoint>();
 
-            foreach (PelneRix.CurvePoint X in CurveList)
+            foreach (PelneRix.CurvePoint p in CurveList)
             {
-                if (X != null)
+                if (p != null)
                 {
-                    CurvePoint newPoint = new CurvePoint(X.x, X.y);
-                    LocalCurveList.Add(newPoint);
+                    LocalCurveList.Add(new CurvePoint(p.x, p.y));
                 }
             }
             return LocalCurveList;
@@ -780,8 +779,7 @@ namespace Spi4000App
         }
         public static void SetCurveDir(string fileName)
         {
-            string Directory = new FileInfo(fileName).DirectoryName;
-            g.RegistryWriteStr(RegKey.CURVE_DIR, Directory);
+            g.RegistryWriteStr(RegKey.CURVE_DIR, new FileInfo(fileName).DirectoryName);
         }
         /// <summary>
         /// Returns true only when a file was chosen. The file and its folder are then stored for
