@@ -768,7 +768,7 @@ namespace Spi4000App
                     //
                     Equation = Equation.Replace("Prefix__", "CurveLib__");
 
-                    CalculateCurvePoints(ref Curve, Equation, (float)fStartX,(float)fEndX, (float) 1, (float)fPickup, bLinear, NumPoints);
+                    CalculateCurvePoints(ref Curve, Equation, fStartX, fEndX, (float) 1, fPickup, bLinear, NumPoints);
                     // Needs a non-empty curve. A first point above 100000 is dropped.
                     if (Curve[0].Y > 100000)
                     {
@@ -915,7 +915,7 @@ namespace Spi4000App
             {
                 // Equation curves use 30 points from pickup to 50 × pickup, then X is widened by
                 // fk.
-                CalculateEquation(ref Curve, Trace, fPickup, (float)(fPickup) * 50, fPickup, ToleranceType, bLinear, iPointsPerLine, true);
+                CalculateEquation(ref Curve, Trace, fPickup, fPickup * 50, fPickup, ToleranceType, bLinear, iPointsPerLine, true);
                 MultiplyCurveX(ref Curve, (float)fk);
             }
             else if (Trace.traceType == OPdbTrace.TraceType.CURVE_TRACETYPE_LTLINE)
@@ -1136,7 +1136,7 @@ namespace Spi4000App
                     {
                         fTemp *= 10;
                     }
-                    ExtendTrace(ref ArrayLT, (float)dMinPickup, (float)dMaxPickup, fTemp);
+                    ExtendTrace(ref ArrayLT, dMinPickup, dMaxPickup, fTemp);
                     CurveParts.Add(ArrayLT);
                     bLtIsDigitized = true;
                 }
@@ -1190,7 +1190,7 @@ namespace Spi4000App
                     // The ST vertical edge reuses the LT top Y when LT was digitized. Otherwise it
                     // uses 10 × the ST top.
                     float fTemp = (float)(bLtIsDigitized ? ltMax.Y : stMax.Y * 10f );
-                    ExtendTrace(ref ArrayST, (float)dMinPickup, (float)dMaxPickup, fTemp );
+                    ExtendTrace(ref ArrayST, dMinPickup, dMaxPickup, fTemp );
                     CurveParts.Add(ArrayST);
                 }
 
@@ -1210,7 +1210,7 @@ namespace Spi4000App
                 {
                     dTime = Inst.m_fClearingTime;
                 }
-                ClipInst(ref CombinedCurve, (float)dMinPickup, (float)dMaxPickup,dTime);
+                ClipInst(ref CombinedCurve, dMinPickup, dMaxPickup,dTime);
             }
 
 
