@@ -113,12 +113,12 @@ namespace Spi4000App
             OPdbTrace STTrace = null;
             OPdbTrace LTTrace = null;
             OPdbBreakerCurveData bd = m_Curve.mBreakerData;
-            System.Collections.Generic.List<Point> ltLineArray = new System.Collections.Generic.List<Point>();
+            System.Collections.Generic.List<Point> zeroCurve = new System.Collections.Generic.List<Point>();
 
             // Both ground curves are set to the single point (0, 0).
-            ltLineArray.Add(new Point(0.0, 0.0));
-            ToCurvePointArray(ref g.Data.BreakerInfo.MinGndCurve, ltLineArray);
-            ToCurvePointArray(ref g.Data.BreakerInfo.MaxGndCurve, ltLineArray);
+            zeroCurve.Add(new Point(0.0, 0.0));
+            ToCurvePointArray(ref g.Data.BreakerInfo.MinGndCurve, zeroCurve);
+            ToCurvePointArray(ref g.Data.BreakerInfo.MaxGndCurve, zeroCurve);
             float fLTBase = (float)g.LongTimeElement.SensorMultiple;
 
             if (bd.m_LTPickup.m_ePickupDef == OPdbPickupData.PICKUP_DEF.PICKUP_DEF_DISCRETE)
