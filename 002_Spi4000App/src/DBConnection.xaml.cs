@@ -27,20 +27,18 @@ namespace Spi4000App
 
         private void OnBrowseLocalDB(object sender, RoutedEventArgs e)
         {
-            OpenFileDialog BreakerFileDialog = new OpenFileDialog();
-            BreakerFileDialog.InitialDirectory = @"";
-            BreakerFileDialog.Filter = "Database Files (*.mdb, *.mdf)|*.mdb;*.mdf";
-            BreakerFileDialog.RestoreDirectory = true;
+            OpenFileDialog DatabaseFileDialog = new OpenFileDialog();
+            DatabaseFileDialog.InitialDirectory = @"";
+            DatabaseFileDialog.Filter = "Database Files (*.mdb, *.mdf)|*.mdb;*.mdf";
+            DatabaseFileDialog.RestoreDirectory = true;
             // Turns off the dialog's file name validation.
-            BreakerFileDialog.ValidateNames = false;
+            DatabaseFileDialog.ValidateNames = false;
 
-            String fileName = "";
-            bool? returnValue = BreakerFileDialog.ShowDialog();
+            bool? returnValue = DatabaseFileDialog.ShowDialog();
             // On cancel LocalDatabaseStr keeps its previous value.
             if (returnValue == true)
             {
-                fileName = BreakerFileDialog.FileName;
-                PdbConnViewModel.LocalDatabaseStr = fileName;
+                PdbConnViewModel.LocalDatabaseStr = DatabaseFileDialog.FileName;
             }
         
         }
