@@ -56,16 +56,13 @@ namespace Spi4000App
             // The explorer gets this window, the hardware flag as its embedded mode, the USB
             // manager, the logger and a close callback, so the control can log and close its host
             // without knowing about the window type.
-            FileExplorer fileExplorer =
-                new FileExplorer(
+            return new FileExplorer(
                     this,
                     embedded,
                     usbManager,
                     Logger.Log,
                     listFolders,
                     CloseWindow);
-
-                return fileExplorer;
         }
 
         /// <summary>
