@@ -292,10 +292,9 @@ namespace Spi4000App.FirmwareUpdating
         private string GetVersionNumbers(string text)
         {
             string Ans = "";
-            string allText = text;
-            for (int I = 0; I < allText.Length; I++)
+            for (int I = 0; I < text.Length; I++)
             {
-                char x = allText[I];
+                char x = text[I];
                 //valid numbers and decimals
                 if (x >= '.' && x <= '9')
                 {
