@@ -329,8 +329,7 @@ namespace Spi4000App
 							int time = 0;
 							double[] args = new double[8];
 							string[] tokens = line.Split(new char[] { ',' });
-							string tok = tokens[0];
-							switch (tok)
+							switch (tokens[0])
 							{
 								case "findi":
 									{
