@@ -292,14 +292,14 @@ namespace Spi4000App
                         else
                         {
                             //Error message in case something is wrong!
-                            MessageWindow test = new MessageWindow(Spi4000App.Properties.Resources.SaveFileValledType, "30");
+                            new MessageWindow(Spi4000App.Properties.Resources.SaveFileValledType, "30");
                             return;
                         }
 
                     }
                     else
                     {//Error Message
-                        MessageWindow test = new MessageWindow(Spi4000App.Properties.Resources.SaveFileNameMessage, "30");
+                        new MessageWindow(Spi4000App.Properties.Resources.SaveFileNameMessage, "30");
                         return;
                     }
                 }
@@ -899,7 +899,6 @@ namespace Spi4000App
                     g.spiInterface.controlParms.fPercentOutput *= 2;
                     if (g.spiInterface.controlParms.fPercentOutput >= 50)
                         g.spiInterface.controlParms.fPercentOutput = 50;
-                    double tap = g.spiInterface.controlParms.fPercentOutput;
                 }
                 else
                     break;
@@ -1081,10 +1080,6 @@ namespace Spi4000App
 
         protected void OnWindowSizeChanged(object sender, SizeChangedEventArgs e)
         {
-            double newHeight = e.NewSize.Height;
-            double NewWidth = e.NewSize.Width;
-            double oldHeight = e.PreviousSize.Height;
-            double oldWidth = e.PreviousSize.Width;
         }
         #region run buttons
 		
