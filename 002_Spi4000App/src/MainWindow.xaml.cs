@@ -684,20 +684,20 @@ namespace Spi4000App
             if (g.OkToContinue())
             {
                 // Converts seconds to milliseconds. For example, 2.5 s gives a 2500 ms rest.
-                double usRestPeriod = g.spiInterface.controlParms.fPretestSeconds * 1000;//Takes the rest time and converts into milliseconds
+                double msRestPeriod = g.spiInterface.controlParms.fPretestSeconds * 1000;//Takes the rest time and converts into milliseconds
                 Stopwatch RestTimer = new Stopwatch();
                 RestTimer.Start();
                 // The meter range is captured before the rest and set again just before the
                 // continuous run.
                 MeterRanges oldMeterRange = g.spiInterface.controlParms.MeterRange;
-                Logger.Log("Resting..." + usRestPeriod.ToString("F1") + " ms");
+                Logger.Log("Resting..." + msRestPeriod.ToString("F1") + " ms");
                 SetBackgroundRunningMsg(Spi4000App.Properties.Resources.RunMsg_Rest);
                 g.spiInterface.ClearData();
                 FastBackgroundThreadRefresh();
                 while (g.OkToContinue())
                 {
                     Thread.Sleep(10);
-                    if (RestTimer.ElapsedMilliseconds > usRestPeriod)//Once countdown is done, breaks out of loop
+                    if (RestTimer.ElapsedMilliseconds > msRestPeriod)//Once countdown is done, breaks out of loop
                     {
                         break;
                     }
