@@ -177,9 +177,9 @@ namespace Spi4000App
         /// </summary>
         void Refresh()
         {
-            object foo = this.DataContext;
+            object item = this.DataContext;
             this.DataContext = "";
-            this.DataContext = foo;
+            this.DataContext = item;
         }
 
         private void OnRangeChange(object sender, SelectionChangedEventArgs e)
