@@ -195,12 +195,12 @@ namespace Spi4000App
             {
                 if (File.Exists(LanguageData.LanguageSettingPath))
                 {
-                    string usedxml = File.ReadAllText(LanguageData.LanguageSettingPath);
+                    string savedCulture = File.ReadAllText(LanguageData.LanguageSettingPath);
                     // A saved name is used only when the app supports it; otherwise English stays
                     // the default.
-                    if(LanguageData.IsUsedByApp(usedxml))
+                    if(LanguageData.IsUsedByApp(savedCulture))
                     {
-                        languageName = usedxml;
+                        languageName = savedCulture;
                     }
                 }
             }
