@@ -66,9 +66,9 @@ namespace Spi4000App
                 dynamicXamlControl.copyPropertiesFrom(dynamicXamlControl);
                 g.CompanyInfoPending.Copy(g.Data.m_CompanyInfo);
             }
-            EqualHeightColumns((sender as Button).Parent as Grid);
+            EqualHeightRows((sender as Button).Parent as Grid);
         }
-        public void EqualHeightColumns(Grid myGrid)
+        public void EqualHeightRows(Grid myGrid)
         {
             try
             {
@@ -76,10 +76,10 @@ namespace Spi4000App
                 RowDefinitionCollection rowdefinitioncollection = myGrid.RowDefinitions;
                 // Splits the actual height evenly. For example, 600 px over 4 rows gives 150 px
                 // per row. Any failure leaves the rows as they were.
-                double Height = (double)myGrid.ActualHeight / (double)rowdefinitioncollection.Count;
+                double rowHeight = myGrid.ActualHeight / (double)rowdefinitioncollection.Count;
                 for (int i = 0; i < rowdefinitioncollection.Count; i++)
                 {
-                    rowdefinitioncollection[i].Height = new GridLength(Height, GridUnitType.Pixel);
+                    rowdefinitioncollection[i].Height = new GridLength(rowHeight, GridUnitType.Pixel);
                 }
             }
             catch (Exception)
