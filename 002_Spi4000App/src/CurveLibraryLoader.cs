@@ -113,12 +113,12 @@ namespace Spi4000App
             OPdbTrace STTrace = null;
             OPdbTrace LTTrace = null;
             OPdbBreakerCurveData bd = m_Curve.mBreakerData;
-            System.Collections.Generic.List<Point> ltLineArray = new System.Collections.Generic.List<Point>();
+            System.Collections.Generic.List<Point> zeroCurve = new System.Collections.Generic.List<Point>();
 
             // Both ground curves are set to the single point (0, 0).
-            ltLineArray.Add(new Point(0.0, 0.0));
-            ToCurvePointArray(ref g.Data.BreakerInfo.MinGndCurve, ltLineArray);
-            ToCurvePointArray(ref g.Data.BreakerInfo.MaxGndCurve, ltLineArray);
+            zeroCurve.Add(new Point(0.0, 0.0));
+            ToCurvePointArray(ref g.Data.BreakerInfo.MinGndCurve, zeroCurve);
+            ToCurvePointArray(ref g.Data.BreakerInfo.MaxGndCurve, zeroCurve);
             float fLTBase = (float)g.LongTimeElement.SensorMultiple;
 
             if (bd.m_LTPickup.m_ePickupDef == OPdbPickupData.PICKUP_DEF.PICKUP_DEF_DISCRETE)
@@ -768,7 +768,7 @@ namespace Spi4000App
                     //
                     Equation = Equation.Replace("Prefix__", "CurveLib__");
 
-                    CalculateCurvePoints(ref Curve, Equation, (float)fStartX,(float)fEndX, (float) 1, (float)fPickup, bLinear, NumPoints);
+                    CalculateCurvePoints(ref Curve, Equation, fStartX, fEndX, (float) 1, fPickup, bLinear, NumPoints);
                     // Needs a non-empty curve. A first point above 100000 is dropped.
                     if (Curve[0].Y > 100000)
                     {
@@ -915,7 +915,7 @@ namespace Spi4000App
             {
                 // Equation curves use 30 points from pickup to 50 × pickup, then X is widened by
                 // fk.
-                CalculateEquation(ref Curve, Trace, fPickup, (float)(fPickup) * 50, fPickup, ToleranceType, bLinear, iPointsPerLine, true);
+                CalculateEquation(ref Curve, Trace, fPickup, fPickup * 50, fPickup, ToleranceType, bLinear, iPointsPerLine, true);
                 MultiplyCurveX(ref Curve, (float)fk);
             }
             else if (Trace.traceType == OPdbTrace.TraceType.CURVE_TRACETYPE_LTLINE)
@@ -1136,7 +1136,7 @@ namespace Spi4000App
                     {
                         fTemp *= 10;
                     }
-                    ExtendTrace(ref ArrayLT, (float)dMinPickup, (float)dMaxPickup, fTemp);
+                    ExtendTrace(ref ArrayLT, dMinPickup, dMaxPickup, fTemp);
                     CurveParts.Add(ArrayLT);
                     bLtIsDigitized = true;
                 }
@@ -1190,7 +1190,7 @@ namespace Spi4000App
                     // The ST vertical edge reuses the LT top Y when LT was digitized. Otherwise it
                     // uses 10 × the ST top.
                     float fTemp = (float)(bLtIsDigitized ? ltMax.Y : stMax.Y * 10f );
-                    ExtendTrace(ref ArrayST, (float)dMinPickup, (float)dMaxPickup, fTemp );
+                    ExtendTrace(ref ArrayST, dMinPickup, dMaxPickup, fTemp );
                     CurveParts.Add(ArrayST);
                 }
 
@@ -1210,7 +1210,7 @@ namespace Spi4000App
                 {
                     dTime = Inst.m_fClearingTime;
                 }
-                ClipInst(ref CombinedCurve, (float)dMinPickup, (float)dMaxPickup,dTime);
+                ClipInst(ref CombinedCurve, dMinPickup, dMaxPickup,dTime);
             }
 
 

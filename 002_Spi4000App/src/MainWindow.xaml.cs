@@ -292,14 +292,14 @@ namespace Spi4000App
                         else
                         {
                             //Error message in case something is wrong!
-                            MessageWindow test = new MessageWindow(Spi4000App.Properties.Resources.SaveFileValledType, "30");
+                            new MessageWindow(Spi4000App.Properties.Resources.SaveFileValledType, "30");
                             return;
                         }
 
                     }
                     else
                     {//Error Message
-                        MessageWindow test = new MessageWindow(Spi4000App.Properties.Resources.SaveFileNameMessage, "30");
+                        new MessageWindow(Spi4000App.Properties.Resources.SaveFileNameMessage, "30");
                         return;
                     }
                 }
@@ -684,20 +684,20 @@ namespace Spi4000App
             if (g.OkToContinue())
             {
                 // Converts seconds to milliseconds. For example, 2.5 s gives a 2500 ms rest.
-                double usRestPeriod = g.spiInterface.controlParms.fPretestSeconds * 1000;//Takes the rest time and converts into milliseconds
+                double msRestPeriod = g.spiInterface.controlParms.fPretestSeconds * 1000;//Takes the rest time and converts into milliseconds
                 Stopwatch RestTimer = new Stopwatch();
                 RestTimer.Start();
                 // The meter range is captured before the rest and set again just before the
                 // continuous run.
                 MeterRanges oldMeterRange = g.spiInterface.controlParms.MeterRange;
-                Logger.Log("Resting..." + usRestPeriod.ToString("F1") + " ms");
+                Logger.Log("Resting..." + msRestPeriod.ToString("F1") + " ms");
                 SetBackgroundRunningMsg(Spi4000App.Properties.Resources.RunMsg_Rest);
                 g.spiInterface.ClearData();
                 FastBackgroundThreadRefresh();
                 while (g.OkToContinue())
                 {
                     Thread.Sleep(10);
-                    if (RestTimer.ElapsedMilliseconds > usRestPeriod)//Once countdown is done, breaks out of loop
+                    if (RestTimer.ElapsedMilliseconds > msRestPeriod)//Once countdown is done, breaks out of loop
                     {
                         break;
                     }
@@ -899,7 +899,6 @@ namespace Spi4000App
                     g.spiInterface.controlParms.fPercentOutput *= 2;
                     if (g.spiInterface.controlParms.fPercentOutput >= 50)
                         g.spiInterface.controlParms.fPercentOutput = 50;
-                    double tap = g.spiInterface.controlParms.fPercentOutput;
                 }
                 else
                     break;
@@ -1081,10 +1080,6 @@ namespace Spi4000App
 
         protected void OnWindowSizeChanged(object sender, SizeChangedEventArgs e)
         {
-            double newHeight = e.NewSize.Height;
-            double NewWidth = e.NewSize.Width;
-            double oldHeight = e.PreviousSize.Height;
-            double oldWidth = e.PreviousSize.Width;
         }
         #region run buttons
 		
