@@ -97,7 +97,6 @@ namespace Spi4000App
             // The run bar shares row 1 with the screen, and the high Z-index keeps it drawn above
             // the screen content.
             Panel.SetZIndex(runBarControl, 1000);
-            this.SizeChanged += OnWindowSizeChanged; //Triggers when the window size is changed.
 
             DataContext = this;
         }
@@ -1078,9 +1077,6 @@ namespace Spi4000App
         }
         #endregion
 
-        protected void OnWindowSizeChanged(object sender, SizeChangedEventArgs e)
-        {
-        }
         #region run buttons
 		
         public void TestPulse(ControlParms controlParms)//Used to run the test pulse
